@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[AddComponentMenu("RenraTo/FSM/Binding source")]
+public class FSMBindingSource : FSMDataBindingBase
+{
+	protected override void UpdateBinding(object value)
+	{ }
+}

@@ -1,0 +1,5 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Method)]
+public class FSMButtonEventAttribute : Attribute
+{ }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class InterruptedException : System.Exception {
+	public InterruptedException() {
+	}
+}

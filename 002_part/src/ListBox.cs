@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class ListBox : PSMonoBehaviour {
+
+	public Transform scrollable;
+	
+	public Transform template;
+
+	public Transform trailer; //this is the last element of scrollable. Each listbox should have a varying height trailer to make the list item invisible
+
+	public Transform CreateTemplateChild()
+	{
+		return AddChild(Instantiate(template) as Transform);
+	}
+
+	public Transform AddChild(Transform newChild)
+	{
+		newChild.transform.SetParent(scrollable, true); 
+		newChild.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+		newChild.gameObject.SetActive(true);
+		return newChild;
+	}
+
+	public Transform CreateTrailer() {
+		return AddChild(Instantiate(trailer) as Transform);
+	}
+
+	public void ClearChildren()
+	{
+		GameObject child;
+		for (int i = 0; i < scrollable.childCount; i++)
+		{
+			child = scrollable.GetChild(i).gameObject;
+			if (child.activeSelf)
+				Destroy(child);
+		}
+	}
+}
