@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public static class PSHelper  
 {
-    public static T GetWithSmallestValue<T>(IEnumerable<T> list, Func<T, float> eval, out float bestValue)
+    public static T GetWithSmallestValue<T>(this IEnumerable<T> list, Func<T, float> eval, out float bestValue)
     {
         bestValue = float.MaxValue;
         T ret = default(T);
@@ -19,7 +19,7 @@ public static class PSHelper
         return ret;
     }
 
-    public static T GetWithSmallestValue<T>(IEnumerable<T> list, Func<T, float> eval)
+    public static T GetWithSmallestValue<T>(this IEnumerable<T> list, Func<T, float> eval)
     {
         float _;
         return GetWithSmallestValue<T>(list, eval, out _);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RenraTo;
 
 public class TaskQueue {
 	string name;
