@@ -1,7 +1,3 @@
-using FlipWebApps.BeautifulTransitions.Scripts.Transitions;
-using FlipWebApps.BeautifulTransitions.Scripts.Transitions.Components.Fader;
-using FlipWebApps.BeautifulTransitions.Scripts.Transitions.Components.PositionAndRotation;
-using FlipWebApps.FSM;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,7 +14,7 @@ public class AddActionPopup_Page : FSMPage<KatanaBuilderFSM>
     {
         UnityEngine.Debug.Log("Addaction enabled");
 
-        if (StrategyManager.instance.selectedPath.side == Side.CT)
+        if (StrategyManager.instance.selectedPath.side == PlayerSide.CT)
         {
             grenadeIncediary.SetActive(true);
             grenadeMolotov.SetActive(false);

@@ -1,4 +1,3 @@
-using FlipWebApps.FSM;
 using UnityEngine;
 
 public class AlertsPage : FSMPage<KatanaBuilderFSM>

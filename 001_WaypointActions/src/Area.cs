@@ -1,7 +1,6 @@
 using FullInspector;
 using FullInspector.Internal;
 using FullSerializer;
-using PSCore;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

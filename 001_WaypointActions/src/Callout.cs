@@ -2,8 +2,6 @@ using UnityEngine;
 using TouchScript.Gestures;
 using TouchScript.Gestures.Simple;
 using TouchScript;
-using TouchScript.Hit;
-using TouchScript.Utils;
 using FullInspector;
 
 [PSSerializable(PSSerializationMode.OptIn)]

@@ -1,7 +1,3 @@
-using FlipWebApps.BeautifulTransitions.Scripts.Transitions;
-using FlipWebApps.BeautifulTransitions.Scripts.Transitions.Components.Fader;
-using FlipWebApps.BeautifulTransitions.Scripts.Transitions.Components.PositionAndRotation;
-using FlipWebApps.FSM;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TouchScript.Gestures;
-using PSExtensions;
 
 public class EditorInput : PSMonoBehaviour
 {

@@ -1,5 +1,4 @@
 using FullInspector;
-using PSCore;
 using UnityEngine;
 
 public class MapItem : PSMonoBehaviour

@@ -3,9 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
-public class MapManager : PSCore.PSMonoBehaviour
+public class MapManager : PSMonoBehaviour
 {
     string loadedMap;
     public Material topTransparent;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using FullSerializer;
 using FullInspector;
 using FullInspector.Internal;
-using PodSdk;
 
 public class StrategyManager : PSMonoBehaviour
 {

@@ -3,10 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using TouchScript;
 using TouchScript.Gestures;
-using TouchScript.Hit;
-using TouchScript.Layers;
-using TouchScript.Utils;
-using TouchScript.Pointers;
 using TouchScript.Gestures.Simple;
 
 

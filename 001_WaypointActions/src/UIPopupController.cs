@@ -1,11 +1,7 @@
 using UnityEngine;
 using BestHTTP;
-using BestHTTP.WebSocket;
-using BestHTTP.JSON;
 using Vectrosity;
-using UnityEngine.Networking;
 using System.Security.Cryptography;
-using UnityEngine.SceneManagement;
 using System.Diagnostics;
 using UnityEngine.UI;
 

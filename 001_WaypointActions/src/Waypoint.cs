@@ -1,14 +1,10 @@
 using FullInspector;
-using PortableSalvationTools;
-using PortableSalvationTools.FullInspector;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TouchScript.Gestures;
 using TouchScript.Gestures.Simple;
-using TouchScript.Hit;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 [PSSerializable(PSSerializationMode.OptIn)]
 public class Waypoint : PSMonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 using TouchScript.Gestures.Simple;
-using TouchScript.Hit;
 using UnityEngine;
 using System.Collections;
 

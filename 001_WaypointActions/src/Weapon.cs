@@ -1,11 +1,10 @@
 using System;
-using FSMDropdownBinding;
 using UnityEngine;
 using FullSerializer;
 using UnityEngine.UI;
 
 [Serializable]
-public class Weapon : IItem
+public class Weapon : FSMDropdownBinding.IItem
 {
     public string identifier;
     public string displayName;

@@ -7,7 +7,7 @@ public class PSSerializeAttribute : Attribute {
 [AttributeUsage(AttributeTargets.Class)]
 public class PSSerializableAttribute : Attribute {
 	public PSSerializationMode mode;
-	public PSSerializableAttribute(PSSerializationMode mode) {
+	public PSSerializableAttribute(PSSerializationMode mode = PSSerializationMode.OptIn) {
 		this.mode = mode;
 	}
 }

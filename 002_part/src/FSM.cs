@@ -212,7 +212,7 @@ public class FSM : PSMonoBehaviour {
     {
         if (history.Count == 0) return;
         var fallbackState = history.First.Value;
-        traverse.TraverseTo(fallbackState, exitCurrent: true, registerHistory: false);
+        traverse.TraverseTo(fallbackState, noHistory: true);
     }
 
     public void FallBackVoid()

@@ -1,5 +1,3 @@
-using RenraTo;
-
 public class ListBoxItem : PSMonoBehaviour, IBindingContext {
 
 	System.ComponentModel.INotifyPropertyChanged _dataSource;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using FullInspector;
 
-using RenraTo;
-
 public class ObjectScatterTool : PSMonoBehaviour {
     //Cone effect
     public float velocity = 3f;

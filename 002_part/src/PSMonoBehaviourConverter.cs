@@ -70,7 +70,7 @@ public class PSMonoBehaviourConverter : fsConverter {
 			SerializeMember(ref result, ref serialized, "go_path", typeof(string), goPath);
 		}
 
-		if (attr.mode == PSSerializationMode.Instantiate) {
+		if (attr.mode != PSSerializationMode.Singleton) {
 			var goRelativePath = PSRuntimeSerializerHelper.GetRelativePath(mbt);
 			SerializeMember(ref result, ref serialized, "go_name", typeof(string), mb.gameObject.name);
 			SerializeMember(ref result, ref serialized, "go_path", typeof(string), goRelativePath);
@@ -132,7 +132,7 @@ public class PSMonoBehaviourConverter : fsConverter {
 			}
 		}
 
-		if (attr.mode == PSSerializationMode.Instantiate) {
+		if (attr.mode != PSSerializationMode.Singleton) {
 			var mb = (MonoBehaviour)instance;
 			mbt = mb.transform;
 			object goName = string.Empty;

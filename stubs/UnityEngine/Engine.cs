@@ -95,6 +95,13 @@ namespace UnityEngine
 		{
 			Console.WriteLine("OpenURL " + url);
 		}
+
+		// The host registers a builder for each level name; loading runs it, unloading destroys what it made (Scenes.cs).
+		public static void RegisterLevel(string name, Action build) { Levels.Register(name, build); }
+
+		public static void LoadLevelAdditive(string name) { Levels.Load(name); }
+
+		public static bool UnloadLevel(string scenePath) { return Levels.Unload(scenePath); }
 	}
 
 	public sealed class Debug

@@ -8,10 +8,14 @@ namespace UnityEngine
 	{
 		internal static readonly List<Object> pendingDestroy = new List<Object>();
 
+		// Handlers of the pointer (gestures), run at the start of each frame before Update.
+		internal static event System.Action pointerInput;
+
 		// Runs one frame: Start, Update, coroutines, LateUpdate, then the destroys of the frame.
 		public static void Frame()
 		{
 			Time.Advance();
+			pointerInput?.Invoke();
 			MonoBehaviour[] behaviours = ActiveBehaviours();
 			foreach (MonoBehaviour b in behaviours)
 				if (!b.started && b.isActiveAndEnabled)
@@ -26,6 +30,7 @@ namespace UnityEngine
 						c.Step();
 			Send(ActiveBehaviours(), "LateUpdate");
 			DestroyPending();
+			Input.EndFrame();
 		}
 
 		public static void Frames(int count)
@@ -58,6 +63,7 @@ namespace UnityEngine
 			GameObject.roots.Clear();
 			pendingDestroy.Clear();
 			Time.Reset();
+			Input.Reset();
 			Application.quitRequested = false;
 		}
 

@@ -1,0 +1,5 @@
+public class FSMRootContainerState : FSMContainerState
+{
+	public FSMRootContainerState(FSMRootContainer model) : base(model)
+	{ }
+}
