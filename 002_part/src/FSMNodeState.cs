@@ -71,7 +71,7 @@ public class FSMNodeState
 				if (blocking)
 					yield return routine;
 				else
-					fsm.traverse.StartCoroutine(routine);
+					fsm.traverse.StartCoroutineStrict(routine);
 			}
 		}
 	}

@@ -13,16 +13,19 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get { return frameLength; } }
+		public static float unscaledDeltaTime { get { return frameSeconds; } }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeScale = 1f;
+
+		// A frame lasts 1/Application.targetFrameRate s; frameLength when no rate is set.
+		static float frameSeconds { get { return Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : frameLength; } }
 
 		internal static void Advance()
 		{
 			frameCount++;
-			deltaTime = frameLength * timeScale;
+			deltaTime = frameSeconds * timeScale;
 			time += deltaTime;
-			unscaledTime += frameLength;
+			unscaledTime += frameSeconds;
 		}
 
 		internal static void Reset()

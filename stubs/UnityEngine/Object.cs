@@ -190,7 +190,9 @@ namespace UnityEngine
 					copy.Add(CopyValue(item, map, depth + 1));
 				return copy;
 			}
-			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false))
+			// Plain objects are serialized by value (as FullInspector does), so each clone gets its own.
+			bool plain = type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly != typeof(object).Assembly;
+			if (type.IsClass && plain && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				object copy = Activator.CreateInstance(type, true);
 				CopyFields(value, copy, map);

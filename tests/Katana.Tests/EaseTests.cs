@@ -21,7 +21,8 @@ public class EaseTests
 		page.transform.SetParent(ui.transform, false);
 		var rect = page.AddComponent<RectTransform>();
 		rect.localPosition = new Vector3(10, 0, 0);
-		page.AddComponent<FSMUINodeBinding>().source = panel;
+		var binding = page.AddComponent<FSMUINodeBinding>();
+		binding.source = panel;
 		var easer = page.AddComponent<PSEaser>();
 		easer.easeIns = new List<PSEaseBase>
 		{
@@ -34,9 +35,9 @@ public class EaseTests
 
 		panel.TraverseHereNonPersistent(fsm);
 		PlayerLoop.Frames(15);
-		Assert.InRange(rect.localPosition.y, -170f, -130f);
+		Assert.InRange(rect.localPosition.y, -160f, -140f);
 		Assert.InRange(rect.localScale.x, 0.1f, 0.9f);
-		PlayerLoop.Frames(30);
+		PlayerLoop.Frames(15);
 		Assert.Equal(new Vector3(10, 0, 0), rect.localPosition);
 		Assert.Equal(Vector3.one, rect.localScale);
 		Assert.InRange(page.GetComponent<CanvasGroup>().alpha, 0.1f, 0.9f);

@@ -136,7 +136,7 @@ namespace WaypointActions
 		{
 			base.Iterate(timeLine, state);
 
-			if (give && wasValidAtLastIteration)
+			if (give && wasValidAtLastIteration && action.interactWith != null)
 			{
 				BombInterpolator interpolator = timeLine.GetInterpolator<BombInterpolator>("bomb");
 				interpolator.AddSnapshot(beginTime, new BombState { currentPlayer = action.getEvent.player });
