@@ -34,7 +34,7 @@ public class KatanaBuilderFSM : ScriptableObject
 	public class LobbyNode : Node { public Node Captain = new Node(); public Node Member = new Node(); }
 
 	public class DialogsRegion { public Node None = new Node(); public DialogNode Dialog = new DialogNode(); }
-	public class DialogNode : Node { public Node Strategy = new Node(); public PlayerDialogNode Player = new PlayerDialogNode(); public NoteDialogNode Note = new NoteDialogNode(); public ConfigDialogNode Config = new ConfigDialogNode(); }
+	public class DialogNode : Node { public Node Strategy = new Node(); public Node Login = new Node(); public PlayerDialogNode Player = new PlayerDialogNode(); public NoteDialogNode Note = new NoteDialogNode(); public ConfigDialogNode Config = new ConfigDialogNode(); }
 	public class PlayerDialogNode : Node { public Node General = new Node(); public Node Roles = new Node(); }
 	public class NoteDialogNode : Node { public Node Add = new Node(); public Node Edit = new Node(); }
 	public class ConfigDialogNode : Node { public Node Hotkeys = new Node(); public Node Colors = new Node(); public Node Control = new Node(); }

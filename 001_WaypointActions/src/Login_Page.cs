@@ -27,7 +27,7 @@ public class Login_Page : FSMPage<KatanaBuilderFSM> {
 	}
 	[FSMButtonEvent]
 	void OnFSM_Button_LoginEmail() {
-
+		fsmHierarchy.Katana.dialogs.Dialog.Login.node.TraverseHereNonPersistent(fsm);
 	}
 	[FSMButtonEvent]
 	void OnFSM_Button_LoginTrouble() {

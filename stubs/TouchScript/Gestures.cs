@@ -64,7 +64,7 @@ namespace TouchScript.Gestures
 {
 	public abstract class Gesture : DebuggableMonoBehaviour
 	{
-		readonly List<Gesture> friendlyGestures = new List<Gesture>();
+		[SerializeField] List<Gesture> friendlyGestures = new List<Gesture>();
 
 		static Gesture()
 		{
@@ -72,7 +72,7 @@ namespace TouchScript.Gestures
 		}
 
 		// The mouse button the gesture reacts to: 0 left, 1 right.
-		public int Button { get; set; }
+		[field: SerializeField] public int Button { get; set; }
 
 		public Vector2 ScreenPosition { get; protected set; }
 
@@ -140,11 +140,11 @@ namespace TouchScript.Gestures
 
 		public event EventHandler<EventArgs> Tapped;
 
-		public int NumberOfTapsRequired { get; set; } = 1;
+		[field: SerializeField] public int NumberOfTapsRequired { get; set; } = 1;
 
-		public float TimeLimit { get; set; } = float.PositiveInfinity;
+		[field: SerializeField] public float TimeLimit { get; set; } = float.PositiveInfinity;
 
-		public float DistanceLimit { get; set; } = float.PositiveInfinity;
+		[field: SerializeField] public float DistanceLimit { get; set; } = float.PositiveInfinity;
 
 		internal override void Pressed(Vector2 position)
 		{

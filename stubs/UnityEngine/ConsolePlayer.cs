@@ -17,10 +17,14 @@ namespace UnityEngine
 		// Where commands print (show, errors); the log goes to Debug.log.
 		public static TextWriter output = Console.Out;
 
+		// The window's player runs its frames in real time (network answers come in meanwhile); tests run them at once.
+		public static bool realTime;
+
 		// Runs the commands of the input until it ends or the application quits; OnApplicationQuit runs at the end of the input.
 		public static void Run(TextReader input, TextWriter output)
 		{
 			ConsolePlayer.output = output;
+			realTime = true;
 			string line;
 			while ((line = input.ReadLine()) != null)
 				if (!Execute(line))
@@ -51,7 +55,12 @@ namespace UnityEngine
 			output.Flush();
 			if (Application.wantsToQuit && PlayerLoop.Quit())
 				return false;
-			PlayerLoop.Frames(frames);
+			for (int i = 0; i < frames; i++)
+			{
+				PlayerLoop.Frame();
+				if (realTime)
+					System.Threading.Thread.Sleep((int)(Time.frameLength * 1000));
+			}
 			return !(Application.wantsToQuit && PlayerLoop.Quit());
 		}
 

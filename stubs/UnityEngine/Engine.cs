@@ -96,7 +96,7 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			Console.WriteLine("OpenURL " + url);
+			ConsolePlayer.output.WriteLine("OpenURL " + url);
 		}
 
 		// The host registers a builder for each level name; loading runs it, unloading destroys what it made (Scenes.cs).

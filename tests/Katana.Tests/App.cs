@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// The program as a person runs it: the scene its start builds, commands through its console player,
+// and the strategy server's stand-in on this machine.
+static class App
+{
+	public const int port = 5181;
+	static readonly StrategyServer server = new StrategyServer();
+	static StringWriter output;
+
+	// Before any test: the program's settings point at this machine.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void Settings()
+	{
+		Environment.SetEnvironmentVariable("KATANA_API_BASE", "http://127.0.0.1:" + port + "/v1.0/");
+		Environment.SetEnvironmentVariable("KATANA_DATA", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "katana-tests-" + Environment.ProcessId));
+	}
+
+	static App()
+	{
+		server.Start(port);
+	}
+
+	public static void Start(bool builderBought = false)
+	{
+		PlayerLoop.Quit();
+		Scene.Reset();
+		server.SetBuilderPurchase(1, builderBought);
+		Program.BuildScene();
+		output = new StringWriter();
+		ConsolePlayer.output = output;
+	}
+
+	// Runs the commands; answers what they printed.
+	public static string Run(params string[] commands)
+	{
+		output.GetStringBuilder().Clear();
+		foreach (var command in commands)
+			ConsolePlayer.Execute(command);
+		return output.ToString();
+	}
+
+	// Runs frames until the condition holds (a server answer), at most a few seconds, then the frame that shows it.
+	public static void WaitFor(Func<bool> condition)
+	{
+		for (var started = DateTime.Now; !condition() && DateTime.Now - started < TimeSpan.FromSeconds(5); System.Threading.Thread.Sleep(5))
+			PlayerLoop.Frame();
+		PlayerLoop.Frame();
+	}
+
+	public static bool Active(string path)
+	{
+		return GameObject.Find("UI/" + path) != null;
+	}
+}

@@ -1,0 +1,122 @@
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	const string offline = "Katana/main/Home/Offline";
+	const string online = "Katana/main/Home/Online";
+
+	public StartTests()
+	{
+		App.Start();
+	}
+
+	[Fact]
+	public void StartShowsTheOfflineHomeWithEveryOtherRegionAtNone()
+	{
+		string shown = App.Run("show UI");
+
+		Assert.Contains("Login_Page", shown);
+		Assert.DoesNotContain("MainLoggedIn_Page", shown);
+		Assert.True(App.Active(offline));
+		foreach (var region in new[] { "dialogs", "popups", "overlays", "menus", "floaters", "topmost" })
+			Assert.True(App.Active("Katana/" + region + "/None"), region);
+	}
+
+	[Fact]
+	public void LoginWithEmailChecksItsFieldsAndThePasswordThenGoesOnlineWithoutTheBuilder()
+	{
+		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "click UI/DialogLogin_Page/OnFSM_Button_Login");
+		Assert.True(App.Active("DialogLogin_Page"));
+
+		App.Run("type UI/DialogLogin_Page/password wrong", "click UI/DialogLogin_Page/OnFSM_Button_Login");
+		App.WaitFor(() => App.Active("Katana/popups/Popup/InfoLoginFailed"));
+		Assert.True(App.Active("Katana/popups/Popup/InfoLoginFailed"));
+		Assert.True(App.Active(offline));
+
+		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
+		App.WaitFor(() => App.Active(online));
+		Assert.True(App.Active("MainLoggedIn_Page/btnBuyBuilder"));
+		Assert.False(App.Active("MainLoggedIn_Page/btnCreateStrategy"));
+	}
+
+	static string LoggedInSession()
+	{
+		using (var http = new HttpClient())
+		{
+			string api = "http://127.0.0.1:" + App.port + "/v1.0/";
+			var session = JsonNode.Parse(http.GetStringAsync(api + "users/session").Result)["body"][0]["session_token"].ToString();
+			var login = new StringContent("{\"email\":\"player@example.com\",\"password\":\"katana\"}", Encoding.UTF8);
+			http.PostAsync(api + "users/login?session_token=" + session, login).Result.EnsureSuccessStatusCode();
+			return session;
+		}
+	}
+
+	// The website's link, as the browser hands it to the program's socket once that listens.
+	static void SendLink(string link)
+	{
+		App.WaitFor(() => Sent(link));
+	}
+
+	static bool Sent(string link)
+	{
+		try
+		{
+			using (var client = new TcpClient("127.0.0.1", 13000))
+				client.GetStream().Write(Encoding.ASCII.GetBytes(link));
+			return true;
+		}
+		catch (SocketException)
+		{
+			return false;
+		}
+	}
+
+	[Fact]
+	public void LoginThroughTheWebsiteWaitsForTheLinkThatBringsTheSession()
+	{
+		string shown = App.Run("click UI/Login_Page/OnFSM_Button_LoginSteam");
+		Assert.Contains("OpenURL http://strategy-app.example/app/fe/login/steam", shown);
+		Assert.True(App.Active("Katana/overlays/Overlay/WaitForServer"));
+
+		SendLink("katana://unknown-session/loginsuccess");
+		App.WaitFor(() => App.Active("Katana/overlays/Overlay/LoggedOut"));
+		Assert.True(App.Active("Katana/overlays/Overlay/LoggedOut"));
+
+		SendLink("katana://" + LoggedInSession() + "/loginsuccess");
+		App.WaitFor(() => App.Active(online));
+		Assert.True(App.Active(online));
+	}
+
+	[Fact]
+	public void OnlineHomeLinksOpenTheWebsiteAndLogoutReturnsOffline()
+	{
+		SendLink("katana://" + LoggedInSession() + "/loginsuccess");
+		App.WaitFor(() => App.Active(online));
+
+		string shown = App.Run("click UI/MainLoggedIn_Page/OnFSM_Button_Account", "click UI/MainLoggedIn_Page/OnFSM_Button_Marketplace", "click UI/MainLoggedIn_Page/OnFSM_Button_BuyBuilder", "click UI/MainLoggedIn_Page/OnFSM_Button_Logout");
+
+		Assert.Contains("OpenURL http://strategy-app.example/app/fe/en/profile/me", shown);
+		Assert.Contains("OpenURL http://strategy-app.example/app/fe/en/marketplace", shown);
+		Assert.Contains("OpenURL http://strategy-app.example/app/fe/en/subscribe", shown);
+		Assert.Contains("OpenURL http://strategy-app.example/app/fe/en/logout", shown);
+		Assert.True(App.Active(offline));
+	}
+
+	[Fact]
+	public void ANewerServerVersionShowsTheUpdatePage()
+	{
+		Assert.False(App.Active("Katana/topmost/UpdateAvailable"));
+
+		PlayerLoop.Quit();
+		Scene.Reset();
+		Program.BuildScene();
+		UIDataAccess.instance.versionNumber = 0.9f;
+		App.WaitFor(() => App.Active("Katana/topmost/UpdateAvailable"));
+		Assert.True(App.Active("Katana/topmost/UpdateAvailable"));
+	}
+}
