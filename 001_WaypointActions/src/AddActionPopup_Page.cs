@@ -62,14 +62,14 @@ public class AddActionPopup_Page : FSMPage<KatanaBuilderFSM>
     [FSMButtonEvent]
     private void OnFSM_Button_Rotate()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewRotate;
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewRotate;
         ClosePopup();
     }
 
     [FSMButtonEvent]
     private void OnFSM_Button_Kill()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewKill;
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewKill;
         ClosePopup();
     }
 
@@ -123,8 +123,8 @@ public class AddActionPopup_Page : FSMPage<KatanaBuilderFSM>
     [FSMButtonEvent]
     private void OnFSM_Button_GrenadeSmoke()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewGrenade;
-        EditActionPopup_Page.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Smoke" };
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewGrenade;
+        EditorWaypointInput.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Smoke" };
 
         ClosePopup();
     }
@@ -132,40 +132,40 @@ public class AddActionPopup_Page : FSMPage<KatanaBuilderFSM>
     [FSMButtonEvent]
     private void OnFSM_Button_GrenadeHE()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewGrenade;
-        EditActionPopup_Page.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "High Explosive" };
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewGrenade;
+        EditorWaypointInput.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "High Explosive" };
         ClosePopup();
     }
 
     [FSMButtonEvent]
     private void OnFSM_Button_GrenadeIncendietary()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewGrenade;
-        EditActionPopup_Page.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Incendiary" };
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewGrenade;
+        EditorWaypointInput.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Incendiary" };
         ClosePopup();
     }
 
     [FSMButtonEvent]
     private void OnFSM_Button_GrenadeMolotov()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewGrenade;
-        EditActionPopup_Page.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Molotov" };
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewGrenade;
+        EditorWaypointInput.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Molotov" };
         ClosePopup();
     }
 
     [FSMButtonEvent]
     private void OnFSM_Button_GrenadeDecoy()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewGrenade;
-        EditActionPopup_Page.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Decoy" };
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewGrenade;
+        EditorWaypointInput.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Decoy" };
         ClosePopup();
     }
 
     [FSMButtonEvent]
     private void OnFSM_Button_GrenadeFlashbang()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewGrenade;
-        EditActionPopup_Page.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Flashbang" };
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewGrenade;
+        EditorWaypointInput.instance.newAction = new WaypointActions.ThrowGranade() { grenadeId = "Flashbang" };
         ClosePopup();
     }
 
@@ -211,7 +211,7 @@ public class AddActionPopup_Page : FSMPage<KatanaBuilderFSM>
     [FSMButtonEvent]
     private void OnFSM_Button_SpecialStrafe()
     {
-        EditActionPopup_Page.instance.targetAction = EditActionPopup_Page.TargetAction.NewSpecialStrafe;
+        EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewSpecialStrafe;
         ClosePopup();
     }
 

@@ -124,11 +124,8 @@ public class Edit_Page : FSMPage<KatanaBuilderFSM> {
 		MapManager.instance.mapWillUnload += MapManager_mapWillUnload;
 
 
-		CameraControl.instance.rightTap.Tapped += OnOrthoCameraRightClick;
-		CameraControl.instance.leftTap.Tapped += OnOrthoCameraLeftClick;
-		CameraControl.instance.doubleTap.Tapped += OnOrthoCameraDoubleClick;
+		// the map's taps are EditorInput's
 		waypointHover.gameObject.SetActive(false);
-		CameraControl.instance.onMapGesturesInitialized += CameraControl_onMapGesturesInitialized;
 		StrategyManager.instance.selectedPathChanged += StrategyManager_selectedPathChanged;
 
 		StrategyManager.instance.selectedCalloutChanged += StrategyManager_selectedCalloutChanged ;
@@ -266,7 +263,7 @@ public class Edit_Page : FSMPage<KatanaBuilderFSM> {
 			}
 		}
 
-		if (EditActionPopup_Page.isInSpecialMode) {
+		if (EditActionPopup_Page.isInSpecialMode || EditorInput.instance != null) { // the hotkeys are EditorInput's
 			//don't give edit key control during special mode incase of accidental press.
 			return;
 		}

@@ -139,7 +139,8 @@ public class EditorWaypointInput : PSMonoBehaviour
 			{
 				playerId = playerIndex,
 			};
-			w.AddAction(killTargetAction);
+			if (!UIFloaterActionController.instance.EditInPlace(killTargetAction))
+				w.AddAction(killTargetAction);
 		}
 	}
 
@@ -150,7 +151,8 @@ public class EditorWaypointInput : PSMonoBehaviour
 			var w = StrategyManager.instance.selectedWaypoint;
 			var throwAction = (WaypointActions.ThrowGranade)newAction;
 			throwAction.target = position;
-			w.AddAction(newAction);
+			if (!UIFloaterActionController.instance.EditInPlace(newAction))
+				w.AddAction(newAction);
 
 			StrategyManager.instance.selectedPath.OnGrenadeActionAdded(w, throwAction);
 		}
@@ -177,7 +179,8 @@ public class EditorWaypointInput : PSMonoBehaviour
 			var rotateAction = new WaypointActions.SpecialMove();
 			rotateAction.length = actionParamFloat;
 			rotateAction.target = position;
-			w.AddAction(rotateAction);
+			if (!UIFloaterActionController.instance.EditInPlace(rotateAction))
+				w.AddAction(rotateAction);
 		}
 	}
 }

@@ -120,7 +120,7 @@ public class PMServer : MonoBehaviour
 		if (Succeeded(login.response)) {
 			user = login.response.body[0];
 			ServerDispatcher.instance.OnLoginSuccessful();
-		} else {
+		} else if (login.response != null) {
 			ServerDispatcher.instance.OnLoginFailed();
 		}
 	}
@@ -137,7 +137,8 @@ public class PMServer : MonoBehaviour
 			user = request.response.body[0];
 		} else {
 			user = null;
-			ServerDispatcher.instance.OnVerifySessionFailed();
+			if (request.response != null)
+				ServerDispatcher.instance.OnVerifySessionFailed();
 		}
 	}
 

@@ -173,7 +173,11 @@ public class PreviewManager : PSMonoBehaviour
         strategy.isValid = state.failedEvents.Count == 0 && !state.isInDeadLock;
         strategy.NotifyPropertyChanged("isValid");
 
-        SetTime(0f);
+        // the slider's callback applies the time and shows it; a slider already at 0 does not call it
+        if (timeLineSlider.value == 0f)
+        {
+            timeLineSlider.onValueChanged.Invoke(0f);
+        }
         timeLineSlider.value = 0f;
     }
 

@@ -70,9 +70,13 @@ public static partial class Program
 				FillFields(manager, roots, false);
 
 		var ui = BuildUI(roots);
+		FloaterPanels(ui);
 		roots.Add(ui);
 		previewManager.timeLineSlider = ui.transform.Find("EditorViewer_Page/OnTimeLineSliderChanged").GetComponent<Slider>();
 		dataAccess.timelineSlider = previewManager.timeLineSlider;
+		var speedSlider = ui.transform.Find("EditorViewer_Page/speedSlider").GetComponent<Slider>();
+		speedSlider.value = dataAccess.speedValue;
+		speedSlider.onValueChanged.AddListener(v => dataAccess.speedValue = v);
 		foreach (var root in roots)
 			root.SetActive(true);
 		PlayerLoop.Frame();
@@ -127,7 +131,7 @@ public static partial class Program
 		{ typeof(ConfigureEdit_Page), h => h.Katana.dialogs.Dialog.Config },
 		{ typeof(DialogLogin_Page), h => h.Katana.dialogs.Dialog.Login },
 		{ typeof(AddActionPopup_Page), h => h.Katana.floaters.Waypoint },
-		{ typeof(EditActionPopup_Page), h => h.Katana.floaters.Waypoint.Edit },
+		{ typeof(EditActionPopup_Page), h => h.Katana.floaters.Waypoint },
 		{ typeof(EditFiltersPage), h => h.Katana.menus.Menu.Filter },
 		{ typeof(InfoPage), h => h.Katana.menus.Menu.Profile },
 		{ typeof(AskSaveStrategyOnExit_Page), h => h.Katana.popups.Popup.AskSaveStrategy },
@@ -146,6 +150,7 @@ public static partial class Program
 		foreach (var pair in pageNodes)
 		{
 			var pageObject = Child(ui, pair.Key.Name);
+			pageObject.AddComponent<RectTransform>();
 			var node = pair.Value(hierarchy).node;
 			pageObject.SetActive(node == hierarchy.Katana.node);
 			pageObject.AddComponent<FSMUINodeBinding>().source = node;
@@ -219,7 +224,7 @@ public static partial class Program
 		{
 			if (field.GetValue(owner) as UnityEngine.Object != null || !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
 				continue;
-			var manager = roots.Select(r => r.GetComponent(field.FieldType)).FirstOrDefault(c => c != null);
+			var manager = typeof(Transform).IsAssignableFrom(field.FieldType) ? null : roots.Select(r => r.GetComponent(field.FieldType)).FirstOrDefault(c => c != null);
 			if (manager != null)
 				field.SetValue(owner, manager);
 			else if (field.FieldType == typeof(GameObject))

@@ -33,7 +33,7 @@ public abstract class TimeLineEventBase {
 	}
 
 	/// <summary>
-	/// The last time lies inside the event
+	/// The last time lies inside the event, which has a length
 	/// </summary>
 	public bool isActive {
 		get;
@@ -73,7 +73,8 @@ public abstract class TimeLineEventBase {
 			// an event without length is passed at once
 			factor = time < beginTime ? -1f : 2f;
 		}
-		isActive = time >= beginTime && time <= beginTime + length;
+		// an event without length is never under way
+		isActive = length > 0f && time >= beginTime && time <= beginTime + length;
 	}
 
 	protected abstract float CalculateLength(TimeLine timeLine);

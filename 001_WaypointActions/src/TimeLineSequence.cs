@@ -109,6 +109,11 @@ public class TimeLineSequence : TimeLineEventBase {
 	{
 		base.SetTime (time);
 		if(time > cutFrom) {
+			if(previousTime < cutFrom) {
+				foreach(var timeLineEventBase in events) {
+					timeLineEventBase.SetTime (cutFrom);
+				}
+			}
 			previousTime = time;
 			return;
 		}

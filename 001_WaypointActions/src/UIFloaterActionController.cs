@@ -918,8 +918,23 @@ public class UIFloaterActionController : FSMPage<KatanaBuilderFSM>
 		StrategyManager.instance.InvalidateStrategy();
 	}    
 
+	// In an edit mode the action being edited takes the new values in place; answers whether it did.
+	internal bool EditInPlace(WaypointAction action)
+	{
+		WaypointAction edited = UIDataAccess.instance.actionToEdit;
+		if (!(isActionModeEditFromMenu || isActionModeEditFromWaypoint) || edited == null || edited.GetType() != action.GetType())
+			return false;
+		foreach (var field in action.GetType().GetFields())
+			field.SetValue(edited, field.GetValue(action));
+		edited.waypoint.parent.isPathDirty = true;
+		StrategyManager.instance.OnPathChanged();
+		return true;
+	}
+
     private void AddAction(WaypointAction action)
     {
+        if (EditInPlace(action))
+            return;
         if (StrategyManager.instance.selectedPath != null)
         {
             if (StrategyManager.instance.selectedWaypoint != null)

@@ -42,7 +42,7 @@ public class UIMasterController : FSMPage<KatanaBuilderFSM>
             if (isEditorBuilder)
             {
                 if (UIOverlayController.instance.IsClosed())
-                    UIOverlayController.instance.ShowAskSaveStrategyOnQuit();
+                    AlertsPage.instance.showAskSaveStrategyOnExit();
             }
             else
             {

@@ -954,7 +954,7 @@ namespace WaypointActions
 			bool valid = StrategyManager.instance.strategy.rescueActionsCount < 2;
 			if(!valid)
 			{
-				UIPopupController.instance.showErrorToMuchResues();
+				AlertsPage.instance.showErrorToMuchResues();
 			}
 			return valid;
 		}

@@ -1,0 +1,239 @@
+using System;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using WaypointActions;
+using Xunit;
+
+// Saving, opening strategies, playbooks and lobbies by the website's links, leaving the builder, and a server that fails.
+public class ServerFlowTests
+{
+	static readonly string api = "http://127.0.0.1:" + App.port + "/v1.0/";
+	const string builder = "Katana/main/Editor/Builder";
+	const string viewer = "Katana/main/Editor/Viewer";
+	const string popups = "Katana/popups/Popup/";
+
+	static void LogIn(bool builderBought)
+	{
+		App.Start(builderBought);
+		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
+		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
+	}
+
+	// A new strategy in the builder: a CT player with two waypoints and a hold, a T player, a note and an area.
+	static void BuildStrategy(string name)
+	{
+		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname " + name, "type UI/DialogStrategy_Page/strategycomment Rush B", "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.WaitFor(() => App.Active(builder));
+		var manager = StrategyManager.instance;
+		manager.AddPath(PlayerSide.CounterTerrorist);
+		PlayerLoop.Frame();
+		manager.selectedPath.AddWaypoint(new Vector3(-30, 0, -30));
+		manager.selectedPath.AddWaypoint(new Vector3(-30, 0, -10));
+		manager.selectedPath.waypoints[1].AddAction(new HoldPosition { waitTime = 3 });
+		manager.selectedPath.defaultPlayerSettings.behaviour = PlayerBehaviour.Cautious;
+		manager.AddPath(PlayerSide.Terrorist);
+		manager.AddCallout(new Vector3(0, 0, 10), "Smoke here", "");
+		manager.AddAnnotation(new Vector3(10, 0, 10));
+		App.Run("frame 2");
+	}
+
+	static string Save()
+	{
+		App.Run("click UI/EditorBuilder_Page/OnFSM_Button_SaveStrategy");
+		App.WaitFor(() => !App.Active("Katana/popups/None"));
+		foreach (var popup in new[] { "InfoSaveSuccessAndValid", "InfoSaveSuccessButInvalid", "InfoSaveFailed" })
+			if (App.Active(popups + popup))
+				return popup;
+		return null;
+	}
+
+	// The playbook's and lobbies' strategies 1 and 2 hold what the builder saves: "First" and "Second".
+	static void SeedStrategies1And2()
+	{
+		LogIn(true);
+		BuildStrategy("First");
+		string session = LoggedInSession();
+		foreach (var name in new[] { "First", "Second" })
+		{
+			StrategyManager.instance.strategy.name = name;
+			var data = new JsonObject { ["data"] = StrategyManager.instance.Serialize() }.ToJsonString();
+			using (var http = new HttpClient())
+				http.PostAsync(api + "strategies/" + (name == "First" ? 1 : 2) + "/data?session_token=" + session, new StringContent(data, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+		}
+		App.Start();
+	}
+
+	static string LoggedInSession()
+	{
+		using (var http = new HttpClient())
+		{
+			var session = JsonNode.Parse(http.GetStringAsync(api + "users/session").Result)["body"][0]["session_token"].ToString();
+			var login = new StringContent("{\"email\":\"player@example.com\",\"password\":\"katana\"}", Encoding.UTF8);
+			http.PostAsync(api + "users/login?session_token=" + session, login).Result.EnsureSuccessStatusCode();
+			return session;
+		}
+	}
+
+	// The website's link, as the browser hands it to the program's socket once that listens; then the frames of its answers.
+	static void SendLink(string link, Func<bool> until)
+	{
+		App.WaitFor(() => Sent(link));
+		App.WaitFor(until);
+	}
+
+	static bool Sent(string link)
+	{
+		try
+		{
+			using (var client = new TcpClient("127.0.0.1", 13000))
+				client.GetStream().Write(Encoding.ASCII.GetBytes(link));
+			return true;
+		}
+		catch (SocketException)
+		{
+			return false;
+		}
+	}
+
+	static string StrategyName()
+	{
+		return StrategyManager.instance.strategy.name;
+	}
+
+	static void ServerDown(Action during)
+	{
+		var server = (StrategyServer)typeof(App).GetField("server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		server.Stop();
+		try
+		{
+			during();
+		}
+		finally
+		{
+			server.Start(App.port);
+		}
+	}
+
+	[Fact]
+	public void SaveTellsSavedAndValidSavedButNotValidOrFailedWhenTheServerIsDown()
+	{
+		LogIn(true);
+		BuildStrategy("Saved");
+		Assert.Equal("InfoSaveSuccessButInvalid", Save());
+
+		App.Run("click UI/AlertsPage/OnFSM_Button_OK", "click UI/EditorBuilder_Page/OnFSM_Button_Preview", "frame 2", "click UI/EditorViewer_Page/OnFSM_Button_Builder", "frame 2");
+		Assert.Equal("InfoSaveSuccessAndValid", Save());
+
+		App.Run("click UI/AlertsPage/OnFSM_Button_OK");
+		ServerDown(() => Assert.Equal("InfoSaveFailed", Save()));
+		Assert.True(App.Active("Katana/overlays/None"));
+	}
+
+	[Fact]
+	public void EditLinkLoadsTheSavedStrategyIntoTheViewerWithoutTheBuilderAndIntoTheBuilderWithIt()
+	{
+		LogIn(true);
+		BuildStrategy("Linked");
+		Save();
+		string saved = StrategyManager.instance.Serialize();
+		int id = (int)typeof(PMServer).GetField("strategyId", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+		App.Start();
+		SendLink("katana://" + LoggedInSession() + "/editstrategy/" + id, () => App.Active(viewer + "/View"));
+		Assert.True(App.Active(viewer + "/View"));
+		Assert.Equal(saved, StrategyManager.instance.Serialize());
+		Assert.Contains("Player 1", App.Run("show StrategyManager/CT"));
+
+		App.Start(true);
+		string session = LoggedInSession();
+		SendLink("katana://" + session + "/editstrategy/" + id, () => App.Active(builder));
+		Assert.True(App.Active(builder + "/Path"));
+		SendLink("katana://" + session + "/viewstrategy/" + id, () => App.Active(viewer));
+		Assert.True(App.Active(viewer + "/View"));
+	}
+
+	[Fact]
+	public void PlaybookLinkOpensItsFirstStrategyAndNextAndPreviousWalkItsStrategies()
+	{
+		SeedStrategies1And2();
+		SendLink("katana://" + LoggedInSession() + "/viewplaybook/1", () => App.Active(viewer));
+		Assert.True(App.Active(viewer + "/Playbook"));
+		Assert.Equal("First", StrategyName());
+
+		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookNext");
+		App.WaitFor(() => StrategyName() == "Second");
+		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookNext", "wait 1");
+		Assert.Equal("Second", StrategyName());
+		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookPrev");
+		App.WaitFor(() => StrategyName() == "First");
+		Assert.Equal("First", StrategyName());
+		Assert.True(App.Active(viewer + "/Playbook"));
+	}
+
+	[Fact]
+	public void LobbyLinkOpensAsCaptainWhoseGoPlaysFromTheCurrentTimeAndAsMember()
+	{
+		SeedStrategies1And2();
+		string session = LoggedInSession();
+		SendLink("katana://" + session + "/viewlobby/1", () => App.Active(viewer));
+		Assert.True(App.Active(viewer + "/Lobby/Captain"));
+		Assert.Equal("First", StrategyName());
+
+		App.Run("slide UI/EditorViewer_Page/OnTimeLineSliderChanged 2", "click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainGo", "wait 0.5");
+		float time = PreviewManager.instance.timeLineSlider.value;
+		Assert.True(PreviewManager.instance.isPlaying);
+		Assert.InRange(time, 2.1f, 4f);
+		Assert.Contains("[Toggle on]", App.Run("show UI/EditorViewer_Page/playPlauseToggle"));
+
+		App.Run("click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainNext");
+		App.WaitFor(() => StrategyName() == "Second");
+		App.Run("click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainPrev");
+		App.WaitFor(() => StrategyName() == "First");
+		Assert.True(App.Active(viewer + "/Lobby/Captain"));
+
+		SendLink("katana://" + session + "/viewlobby/2", () => App.Active(viewer + "/Lobby/Member"));
+		Assert.True(App.Active(viewer + "/Lobby/Member"));
+		Assert.Equal("Second", StrategyName());
+	}
+
+	[Fact]
+	public void ExitingTheBuilderAsksToSaveAndQuittingThereAsksFirst()
+	{
+		LogIn(false);
+		BuildStrategy("Leaving");
+		App.Run("click UI/Edit_Page/OnFSM_Button_ExitBuilder");
+		Assert.True(App.Active(popups + "AskSaveStrategy"));
+		App.Run("click UI/AskSaveStrategyOnExit_Page/OnFSM_Button_Cancel");
+		Assert.True(App.Active("Katana/popups/None"));
+		Assert.True(App.Active(builder));
+
+		Assert.False(PlayerLoop.Quit());
+		Assert.True(App.Active(popups + "AskSaveStrategy"));
+		App.Run("click UI/AskSaveStrategyOnExit_Page/OnFSM_Button_NoSave");
+		Assert.True(App.Active("Katana/main/Home/Online"));
+		Assert.True(PlayerLoop.Quit());
+	}
+
+	[Fact]
+	public void AnUnreachableServerShowsTheNetworkErrorAndAStaleSessionTheLoggedOutOverlay()
+	{
+		App.Start();
+		ServerDown(() =>
+		{
+			App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
+			App.WaitFor(() => App.Active("Katana/overlays/Overlay/NetworkError"));
+			App.Run("wait 1");
+			Assert.True(App.Active("Katana/overlays/Overlay/NetworkError"));
+			Assert.True(App.Active("Katana/popups/None"));
+		});
+
+		SendLink("katana://no-longer-known/editstrategy/1", () => App.Active("Katana/overlays/Overlay/LoggedOut"));
+		App.Run("wait 1");
+		Assert.True(App.Active("Katana/overlays/Overlay/LoggedOut"));
+		Assert.True(App.Active("Katana/main/Home/Offline"));
+	}
+}
