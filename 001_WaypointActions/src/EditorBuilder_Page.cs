@@ -7,6 +7,8 @@ public class EditorBuilder_Page : FSMPage<KatanaBuilderFSM>
     public FSMListBoxBinding rosterCTListboxBind;
     public GameObject helperAddWaypointText;
     public GameObject helperAddPlayerText;
+    [Bindable] public System.Collections.Generic.List<Path> ctPaths { get { return StrategyManager.instance.GetPaths(PlayerSide.CounterTerrorist); } }
+    [Bindable] public System.Collections.Generic.List<Path> tPaths { get { return StrategyManager.instance.GetPaths(PlayerSide.Terrorist); } }
 
 	private void Update() {
 	
@@ -15,6 +17,10 @@ public class EditorBuilder_Page : FSMPage<KatanaBuilderFSM>
 
         UpdateHelper();
         HandleKeybinds();
+	}
+
+	private void Start() {
+		StrategyManager.instance.pathsChanged += UpdateRosterUsageForBuilder;
 	}
 
 	private void OnEnable() {

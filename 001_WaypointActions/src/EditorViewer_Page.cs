@@ -12,6 +12,8 @@ public class EditorViewer_Page : FSMPage<KatanaBuilderFSM>
     public Slider speedSlider;
     public FSMListBoxBinding rosterTListboxBind;
     public FSMListBoxBinding rosterCTListboxBind;
+    [Bindable] public System.Collections.Generic.List<Path> ctPaths { get { return StrategyManager.instance.GetPaths(PlayerSide.CounterTerrorist); } }
+    [Bindable] public System.Collections.Generic.List<Path> tPaths { get { return StrategyManager.instance.GetPaths(PlayerSide.Terrorist); } }
     public UnityEngine.UI.Button unlockBuilder;
 
 	private float currentTimeCached;

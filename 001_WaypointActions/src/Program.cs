@@ -71,6 +71,9 @@ public static partial class Program
 
 		var ui = BuildUI(roots);
 		FloaterPanels(ui);
+		TeamDropdowns(ui);
+		CreateButton(ui);
+		Rosters(ui);
 		roots.Add(ui);
 		previewManager.timeLineSlider = ui.transform.Find("EditorViewer_Page/OnTimeLineSliderChanged").GetComponent<Slider>();
 		dataAccess.timelineSlider = previewManager.timeLineSlider;

@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using WaypointActions;
 using Xunit;
@@ -104,6 +105,12 @@ public class ServerFlowTests
 		return StrategyManager.instance.strategy.name;
 	}
 
+	// What a strategy holds, less the icons' scale (it follows the camera) and the validity (the viewer checks it anew).
+	static string Content(string serialized)
+	{
+		return Regex.Replace(serialized, "\"transform_scale\":\\{[^}]*\\},|,\"isValid\":(true|false)", "");
+	}
+
 	static void ServerDown(Action during)
 	{
 		var server = (StrategyServer)typeof(App).GetField("server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -145,7 +152,7 @@ public class ServerFlowTests
 		App.Start();
 		SendLink("katana://" + LoggedInSession() + "/editstrategy/" + id, () => App.Active(viewer + "/View"));
 		Assert.True(App.Active(viewer + "/View"));
-		Assert.Equal(saved, StrategyManager.instance.Serialize());
+		Assert.Equal(Content(saved), Content(StrategyManager.instance.Serialize()));
 		Assert.Contains("Player 1", App.Run("show StrategyManager/CT"));
 
 		App.Start(true);
@@ -229,6 +236,8 @@ public class ServerFlowTests
 			App.Run("wait 1");
 			Assert.True(App.Active("Katana/overlays/Overlay/NetworkError"));
 			Assert.True(App.Active("Katana/popups/None"));
+			SendLink("katana://any-session/viewstrategy/1", () => false);
+			Assert.True(App.Active("Katana/overlays/Overlay/NetworkError"));
 		});
 
 		SendLink("katana://no-longer-known/editstrategy/1", () => App.Active("Katana/overlays/Overlay/LoggedOut"));
