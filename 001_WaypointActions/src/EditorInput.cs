@@ -258,7 +258,7 @@ public class EditorInput : PSMonoBehaviour
         } else
         {
             if (UIMasterController.instance.isBuilderPath)
-                UIPopupController.instance.showErrorNoPathSelected();
+                AlertsPage.instance.showErrorNoPathSelected();
         }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 // The user's settings: hotkeys, mouse look, view filters and the role presets of each side.
 // The [Marked] members are kept in PlayerPrefs as JSON; they are read back at the start and written by Serialize.
 [Marked]
-public class KeyBindings : PSMonoBehaviour, INotifyPropertyChanged
+public class KeyBindings : PSMonoBehaviour, IBindingContext, INotifyPropertyChanged
 {
 	const string prefsKey = "KeyBindings";
 

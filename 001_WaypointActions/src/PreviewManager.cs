@@ -152,6 +152,7 @@ public class PreviewManager : PSMonoBehaviour
         }
 
         TimeLineIterationState state = timeLine.Build();
+        bool valid = state.failedEvents.Count == 0 && !state.isInDeadLock;
 
         foreach (Path path in paths)
         {
@@ -166,11 +167,17 @@ public class PreviewManager : PSMonoBehaviour
                     }
                 }
                 waypoint.timeLineErrors = errors;
+                // an action out of place (its message shows on the waypoint) makes the strategy invalid too
+                foreach (WaypointAction action in waypoint.AllActions())
+                {
+                    string message;
+                    valid &= action.IsValidAtWaypoint(waypoint, out message);
+                }
             }
         }
 
         Strategy strategy = StrategyManager.instance.strategy;
-        strategy.isValid = state.failedEvents.Count == 0 && !state.isInDeadLock;
+        strategy.isValid = valid;
         strategy.NotifyPropertyChanged("isValid");
 
         // the slider's callback applies the time and shows it; a slider already at 0 does not call it

@@ -113,7 +113,10 @@ static partial class Program
 		go.transform.localPosition = position;
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = name };
-		go.AddComponent<BoxCollider>().size = new Vector3(1f, 0f, 1f);
+		// the rect as a flat box, off until the area is editable
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(size.x, 0f, size.y);
+		box.enabled = false;
 		go.AddComponent<TapGesture>();
 		PSRect rect = go.AddComponent<PSRect>();
 		rect.rectSize = size;
@@ -208,9 +211,9 @@ static partial class Program
 	/// <summary>
 	/// Registers a placeholder scene for every MapList name; Application.LoadLevelAdditive(name) builds it:
 	/// <code>
-	/// Map                 Map (mode Defuse for de_*, Hostage for cs_*; storeyCount 1; gizmoScale 1)
+	/// Map                 Map (mode Defuse for de_*, Hostage for cs_*; storeyCount 1, 2 on de_nuke; gizmoScale 1)
 	///   Model             the ground: layer Map, tag "Area", a flat box collider of 100 by 100 at y = 0 centred on the origin
-	///   Annotations       empty
+	///   Annotations/Area  an annotation area (10 by 10) centred on (20, 0, -20), on storey 1 of de_nuke
 	///   BombAreas/BombA   de_* only: bomb area (10 by 10) centred on (0, 0, 30)
 	///   Hostages/Hostage  cs_* only: a hostage at (0, 0, 30)
 	///   CTSpawn           counter-terrorists' spawn area (10 by 10) centred on (-30, 0, -30)
@@ -241,7 +244,12 @@ static partial class Program
 		ground.layer = Layers.Map.layerId;
 		ground.tag = "Area";
 		ground.AddComponent<BoxCollider>().size = new Vector3(groundSize, 0f, groundSize);
-		Part(root, "Annotations");
+		Area annotation = MakeArea(Part(root, "Annotations").transform, "Area", Area.AreaType.Annotation, new Vector3(20f, 0f, -20f), new Vector2(10f, 10f));
+		if (name == "de_nuke")
+		{
+			map.storeyCount = 2;
+			annotation.storey = 1;
+		}
 		Transform bombAreas = Part(root, "BombAreas").transform;
 		Transform hostages = Part(root, "Hostages").transform;
 		if (map.mode == MapMode.Defuse)

@@ -13,7 +13,7 @@ static partial class Program
 	/// SetAction* method, named by the parameter, and an OK that calls it; the behaviour panel has a button per
 	/// behaviour; the floater has a close button; the modify panel has a button per action of the selected waypoint that opens it for editing.
 	/// </summary>
-	static void FloaterPanels(GameObject ui)
+	static void FloaterPanels(GameObject ui, StrategyManager strategyManager)
 	{
 		var floater = ui.transform.Find("UIFloaterActionController").GetComponent<UIFloaterActionController>();
 		Transform waypoint = ui.transform.Find("Katana/floaters/Waypoint");
@@ -67,6 +67,9 @@ static partial class Program
 		listBox.template.gameObject.SetActive(false);
 		listBox.trailer = Child(listBox.scrollable.gameObject, "trailer").transform;
 		listBox.trailer.gameObject.SetActive(false);
+		// the list stays open with the floater, so it follows the actions added or removed and another player's waypoint
+		strategyManager.pathsChanged += () => popup.NotifyPropertyChanged("currentWaypoint");
+		strategyManager.selectedPathChanged += () => popup.NotifyPropertyChanged("currentWaypoint");
 	}
 
 	static void PanelButton(Transform panel, string name, UnityEngine.Events.UnityAction click)

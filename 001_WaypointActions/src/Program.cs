@@ -70,7 +70,8 @@ public static partial class Program
 				FillFields(manager, roots, false);
 
 		var ui = BuildUI(roots);
-		FloaterPanels(ui);
+		FloaterPanels(ui, strategyManager);
+		EditorWidgets(ui, roots);
 		TeamDropdowns(ui);
 		CreateButton(ui);
 		Rosters(ui);

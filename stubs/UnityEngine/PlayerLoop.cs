@@ -14,6 +14,8 @@ namespace UnityEngine
 		// Runs one frame: Start, Update, coroutines, LateUpdate, then the destroys of the frame.
 		public static void Frame()
 		{
+			// What the host did between frames (a click) belongs to the frame before.
+			DestroyPending();
 			Time.Advance();
 			pointerInput?.Invoke();
 			MonoBehaviour[] behaviours = ActiveBehaviours();

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,12 +10,12 @@ public class EditorTests
 		App.Start(true);
 	}
 
-	// Logs in, creates a strategy on de_dust2 and waits for the builder.
-	static void Builder()
+	// Logs in, creates a strategy on the map of that index (de_dust2) and waits for the builder.
+	static void Builder(int map = 0)
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder"));
 		App.Run("frame 3");
 	}
@@ -36,6 +37,72 @@ public class EditorTests
 		App.Run("click UI/DialogPlayer_Page/OnFSM_Button_Delete", "frame");
 		Assert.True(App.Active("Katana/dialogs/None"));
 		Assert.Empty(StrategyManager.instance.GetAllPaths());
+	}
+
+	// Adds a T player with two waypoints and opens its dialog by a double click on the path.
+	static void OpenTPlayer()
+	{
+		App.Run("click UI/Edit_Page/OnFSM_Button_AddPathT", "mouse 30 0 30", "tap 1", "mouse 30 0 10", "tap 1", "mouse 30 0 20", "frame", "doubletap 0", "frame 3");
+	}
+
+	[Fact]
+	public void ThePlayerDialogPricesTheLayoutRefusesTooManyGrenadesSavesAndCancels()
+	{
+		Builder();
+		OpenTPlayer();
+		string shown = App.Run("show UI/DialogPlayer_Page");
+		Assert.Contains("hasBomb [Toggle on]", shown);
+		Assert.DoesNotContain("hasKitOption", shown);
+		Assert.DoesNotContain("M4A4", shown);
+
+		App.Run("select UI/DialogPlayer_Page/mainWeapon 11", "toggle UI/DialogPlayer_Page/helmet on", "select UI/DialogPlayer_Page/grenade1 1", "select UI/DialogPlayer_Page/grenade2 1", "frame 2");
+		Assert.Contains("\"$4300\"", App.Run("show UI/DialogPlayer_Page/totalCostText"));
+		App.Run("click UI/DialogPlayer_Page/OnFSM_Button_Save", "frame");
+		Assert.True(App.Active("Katana/overlays/Overlay/InfoMaximumGrenadesReached"));
+		Assert.True(App.Active("Katana/dialogs/Dialog/Player/General"));
+
+		App.Run("select UI/DialogPlayer_Page/grenade2 3", "click UI/DialogPlayer_Page/OnFSM_Button_Save", "frame");
+		Assert.True(App.Active("Katana/dialogs/None"));
+		Assert.False(StrategyManager.instance.strategy.isValid);
+		var player = StrategyManager.instance.selectedPath.defaultPlayerSettings;
+		Assert.Equal("AK-47", player.layout.mainWeapon.identifier);
+		Assert.Equal(new[] { "High Explosive", "Smoke" }, player.layout.grenades.Select(g => g.identifier));
+
+		App.Run("mouse 30 0 20", "doubletap 0", "frame 3", "select UI/DialogPlayer_Page/mainWeapon 0", "click UI/DialogPlayer_Page/OnFSM_Button_Cancel", "frame");
+		Assert.Equal("AK-47", StrategyManager.instance.selectedPath.defaultPlayerSettings.layout.mainWeapon.identifier);
+	}
+
+	[Fact]
+	public void ARolePresetIsSavedThroughItsPopupAppliedKeepingBombAndColourAndDeleted()
+	{
+		Builder();
+		OpenTPlayer();
+		App.Run("select UI/DialogPlayer_Page/mainWeapon 11", "click UI/DialogPlayer_Page/OnFSM_Button_NewPreset", "frame");
+		Assert.True(App.Active("Katana/popups/Popup/AskSavenewpreset"));
+		App.Run("type UI/Katana/popups/Popup/AskSavenewpreset/name Entry", "click UI/Katana/popups/Popup/AskSavenewpreset/Save", "frame 2");
+		Assert.True(App.Active("Katana/popups/None"));
+
+		try
+		{
+			App.Run("select UI/DialogPlayer_Page/mainWeapon 0", "select UI/DialogPlayer_Page/playerColor 2", "toggle UI/DialogPlayer_Page/OnFSM_Toggle_TabPresets on", "frame 2");
+			string role = "UI/DialogPlayer_Page/tRolePresets/roles/items/item(Clone)";
+			Assert.Contains("name [Text \"Entry\"]", App.Run("show " + role));
+			App.Run("click " + role + "/OnFSM_Button_SelectRole", "frame 2");
+			var player = StrategyManager.instance.selectedPath.defaultPlayerSettings;
+			Assert.Equal("AK-47", player.layout.mainWeapon.identifier);
+			Assert.True(player.hasBomb);
+			Assert.Equal("green", player.playerColor.identifier);
+			Assert.True(App.Active("Katana/dialogs/Dialog/Player/General"));
+
+			App.Run("toggle UI/DialogPlayer_Page/OnFSM_Toggle_TabPresets on", "frame 2", "click " + role + "/OnFSM_Button_DeleteRole", "frame 2");
+			Assert.Empty(KeyBindings.instance.tCustomRoles);
+			Assert.Null(GameObject.Find(role));
+		}
+		finally
+		{
+			KeyBindings.instance.tCustomRoles.Clear();
+			KeyBindings.instance.Serialize();
+		}
 	}
 
 	[Fact]
@@ -61,6 +128,45 @@ public class EditorTests
 
 		App.Run("click UI/DialogNote_Page/OnFSM_Button_Cancel", "click UI/UIMasterController/SwitchToPreview", "frame 3", "mouse 0 0 0", "tap 0", "frame 2");
 		Assert.True(App.Active("Katana/floaters/Note"));
+	}
+
+	[Fact]
+	public void TheMapsAnnotationAreaIsSelectedMovedResizedTurnedLabelledAndDeleted()
+	{
+		Builder();
+		var area = Assert.Single(StrategyManager.instance.GetAnnotations());
+		// no control of the builder enters the annotation mode
+		EditorManager.instance.editorMode = EditorManager.EditorMode.Annotations;
+		App.Run("frame", "mouse 20 0 -20", "tap 0", "frame");
+		Assert.Same(area, StrategyManager.instance.selectedArea);
+		Assert.Equal(StrategyManager.instance.areaAnnotationColor.selected, area.color);
+
+		App.Run("drag 0 25 0 -20", "mouse 29.8 0 -20", "drag 0 34.8 0 -20", "frame");
+		Assert.Equal(27.5f, area.transform.position.x, 1);
+		Assert.Equal(15f, area.GetComponent<PSRect>().rectSize.x, 1);
+		App.Run("mouse 27.5 0 -20", "drag 1 40 0 -20", "frame");
+		Assert.NotEqual(0f, area.transform.eulerAngles.y);
+
+		App.Run("type UI/Edit_Page/areaText Mid");
+		Assert.Equal("Mid", area.label);
+		App.Run("click UI/Edit_Page/OnFSM_Area_Delete", "frame");
+		Assert.Empty(StrategyManager.instance.GetAnnotations());
+	}
+
+	[Fact]
+	public void TheUpperStoreyShowsItsItemsInTopDownAndADragPansTheMap()
+	{
+		Builder((int)MapList.de_nuke);
+		var area = Assert.Single(StrategyManager.instance.GetAnnotations());
+		Assert.False(area.gameObject.activeSelf);
+		App.Run("click UI/Edit_Page/OnFSM_Button_StoreyUp", "frame");
+		Assert.True(area.gameObject.activeSelf);
+		App.Run("click UI/Edit_Page/OnFSM_Button_StoreyDown", "frame");
+		Assert.False(area.gameObject.activeSelf);
+
+		float z = Camera.main.transform.position.z;
+		App.Run("mouse 0 0 0", "drag 0 0 0 -10", "frame");
+		Assert.Equal(z + 10f, Camera.main.transform.position.z, 1);
 	}
 
 	[Fact]

@@ -10,12 +10,12 @@ public class PreviewTests
 		App.Start(true);
 	}
 
-	// Logs in, creates a strategy on de_dust2 and waits for the builder.
-	static void Builder()
+	// Logs in, creates a strategy on the map (de_dust2 first) and waits for the builder.
+	static void Builder(MapList map = MapList.de_dust2)
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + (int)map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder"));
 		App.Run("frame 3");
 	}
@@ -44,9 +44,33 @@ public class PreviewTests
 		return PreviewManager.instance.timeLineSlider.value;
 	}
 
-	static Vector3 Avatar(string side)
+	static Vector3 Avatar(string side, int player = 1)
 	{
-		return GameObject.Find("PreviewManager/" + side + "/Player 1").transform.position;
+		return GameObject.Find("PreviewManager/" + side + "/Player " + player).transform.position;
+	}
+
+	static float Facing()
+	{
+		return GameObject.Find("PreviewManager/CT/Player 1").transform.eulerAngles.y;
+	}
+
+	static Player Playing(Path path)
+	{
+		return PreviewManager.instance.players[path].player;
+	}
+
+	// A second player of the side from the spawn point to a waypoint beside the given one (a click there would pick that waypoint).
+	static Path Partner(string side, string spawn, Vector3 beside)
+	{
+		Path partner = AddPlayer(side, spawn);
+		partner.AddWaypoint(beside + new Vector3(0f, 0f, 1f));
+		App.Run("frame");
+		return partner;
+	}
+
+	static void Back()
+	{
+		App.Run("click UI/EditorViewer_Page/OnFSM_Button_Builder", "frame 2");
 	}
 
 	static Vector3 At(Path path, int waypoint)
@@ -198,5 +222,140 @@ public class PreviewTests
 		Slide(0f);
 		Assert.False(t.isDead);
 		Assert.True(t.hasBomb);
+	}
+
+	[Fact]
+	public void ABoostWaitsForThePartnerThenLiftsThePlayerToTheNextWaypointAndWithoutAPartnerShowsItsMessage()
+	{
+		Builder();
+		Path ct = AddPlayer("CT", "-33 -33", "-40 -40", "-40 -30");
+		Path partner = Partner("CT", "-26 -26", At(ct, 1));
+		ct.waypoints[1].AddAction(new BoostPlayer());
+		Preview();
+
+		float meet = (At(partner, 1) - At(partner, 0)).magnitude / PreviewManager.instance.normalSpeed;
+		Assert.InRange(PreviewManager.instance.timeLine.length, meet + 0.49f, meet + 0.51f);
+		Slide(meet - 0.3f);
+		Assert.Equal(At(ct, 1), Avatar("CT"));
+		Slide(meet + 0.25f);
+		Assert.InRange((Avatar("CT") - Vector3.Lerp(At(ct, 1), At(ct, 2), 0.5f)).magnitude, 0f, 0.05f);
+		Slide(meet + 2f);
+		Assert.Equal(At(ct, 2), Avatar("CT"));
+		Assert.Equal(At(partner, 1), Avatar("CT", 2));
+		Assert.True(StrategyManager.instance.strategy.isValid);
+
+		Back();
+		partner.waypoints[1].transform.position = At(ct, 1) + new Vector3(0f, 0f, -5f);
+		Preview();
+		Slide(10f);
+		Assert.Equal(At(ct, 1), Avatar("CT"));
+		Assert.Contains("You cannot boost, no buddy around.", Errors("CT"));
+		Assert.False(StrategyManager.instance.strategy.isValid);
+	}
+
+	[Fact]
+	public void ASuperJumpMovesThePlayerToTheNextWaypointButNotFromTheLast()
+	{
+		Builder();
+		Path ct = AddPlayer("CT", "-30 -30", "-30 -20", "-20 -20");
+		ct.waypoints[1].AddAction(new TeleportPlayer());
+		ct.waypoints[2].AddAction(new TeleportPlayer());
+		Preview();
+
+		float walk = (At(ct, 1) - At(ct, 0)).magnitude / PreviewManager.instance.normalSpeed;
+		Slide(walk + 0.25f);
+		Assert.InRange((Avatar("CT") - Vector3.Lerp(At(ct, 1), At(ct, 2), 0.5f)).magnitude, 0f, 0.05f);
+		Slide(walk + 2f);
+		Assert.Equal(At(ct, 2), Avatar("CT"));
+		Assert.Contains("You cannot super jump on the last waypoint.", Errors("CT"));
+	}
+
+	[Fact]
+	public void ARescueAtTheHostageTakesFourSecondsOrOneWithAKitThenThePlayerHasTheHostage()
+	{
+		Builder(MapList.cs_office);
+		Path ct = AddPlayer("CT", "-30 -30", "0 30", "0 20");
+		var rescue = new Rescue();
+		ct.waypoints[1].AddAction(rescue);
+		Preview();
+
+		float walk = (At(ct, 1) - At(ct, 0)).magnitude / PreviewManager.instance.normalSpeed;
+		Assert.Equal(Rescue.rescueTime, PreviewManager.instance.actionToTimeLine[rescue].length);
+		Slide(walk + 3.9f);
+		Assert.InRange((Avatar("CT") - At(ct, 1)).magnitude, 0f, 0.01f);
+		Assert.False(Playing(ct).hasHostage);
+		Slide(walk + 4.1f);
+		Assert.True(Playing(ct).hasHostage);
+		Slide(0f);
+		Assert.False(Playing(ct).hasHostage);
+
+		Back();
+		ct.defaultPlayerSettings.layout.kit = true;
+		Preview();
+		Assert.Equal(Rescue.rescueTimeWithKit, PreviewManager.instance.actionToTimeLine[rescue].length);
+	}
+
+	[Fact]
+	public void GiveBombPassesTheBombToThePartnerWhenBothAreThere()
+	{
+		Builder();
+		Path t = AddPlayer("T", "30 30", "10 30");
+		Path partner = Partner("T", "34.5 25.5", At(t, 1));
+		t.waypoints[1].AddAction(new GiveBomb());
+		Preview();
+
+		float meet = (At(partner, 1) - At(partner, 0)).magnitude / PreviewManager.instance.normalSpeed;
+		Slide(meet - 0.1f);
+		Assert.True(Playing(t).hasBomb);
+		Assert.False(Playing(partner).hasBomb);
+		Slide(meet + 0.1f);
+		Assert.False(Playing(t).hasBomb);
+		Assert.True(Playing(partner).hasBomb);
+	}
+
+	[Fact]
+	public void PeekStrafeAndPeekJumpGoBackAndForthForTheirLength()
+	{
+		Builder();
+		Path ct = AddPlayer("CT", "-30 -30", "-30 -20");
+		Vector3 aside = At(ct, 0) + new Vector3(5f, 0f, 0f);
+		ct.waypoints[0].AddAction(new SpecialMove { target = aside, length = 2f });
+		ct.waypoints[0].AddAction(new SpecialJump { length = 2f });
+		Preview();
+
+		Assert.InRange(PreviewManager.instance.timeLine.length - (At(ct, 1) - At(ct, 0)).magnitude / PreviewManager.instance.normalSpeed, 3.99f, 4.01f);
+		Slide(1f);
+		Assert.Equal(aside, Avatar("CT"));
+		Slide(2f);
+		Assert.Equal(At(ct, 0), Avatar("CT"));
+		Slide(2.5f);
+		Assert.Equal(At(ct, 0) + Vector3.up * 1.5f, Avatar("CT"));
+		Slide(3f);
+		Assert.Equal(At(ct, 0), Avatar("CT"));
+		Slide(3.5f);
+		Assert.Equal(At(ct, 0) + Vector3.up * 1.5f, Avatar("CT"));
+		Slide(4f);
+		Assert.Equal(At(ct, 0), Avatar("CT"));
+	}
+
+	[Fact]
+	public void RotateTurnsThePlayerAndStrafeKeepsItsFacingOnTheNextSegment()
+	{
+		Builder();
+		Path ct = AddPlayer("CT", "-30 -30", "-30 -20", "-30 -10");
+		ct.waypoints[0].AddAction(new RotatePlayer { angle = 90f });
+		ct.waypoints[1].AddAction(new RotatePlayer { angle = 90f, strafe = true });
+		Preview();
+
+		float walk = (At(ct, 1) - At(ct, 0)).magnitude / PreviewManager.instance.normalSpeed;
+		Slide(0.25f);
+		Assert.InRange(Facing(), 44.5f, 45.5f);
+		Slide(1.5f);
+		Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(Facing(), 0f)), 0f, 0.5f);
+		Slide(0.75f + walk);
+		Assert.InRange(Facing(), 44.5f, 45.5f);
+		Slide(1f + walk + (At(ct, 2) - At(ct, 1)).magnitude / PreviewManager.instance.normalSpeed / 2f);
+		Assert.InRange((Avatar("CT") - Vector3.Lerp(At(ct, 1), At(ct, 2), 0.5f)).magnitude, 0f, 0.05f);
+		Assert.InRange(Facing(), 89.5f, 90.5f);
 	}
 }

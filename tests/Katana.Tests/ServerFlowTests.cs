@@ -10,12 +10,18 @@ using WaypointActions;
 using Xunit;
 
 // Saving, opening strategies, playbooks and lobbies by the website's links, leaving the builder, and a server that fails.
-public class ServerFlowTests
+public class ServerFlowTests : IDisposable
 {
 	static readonly string api = "http://127.0.0.1:" + App.port + "/v1.0/";
 	const string builder = "Katana/main/Editor/Builder";
 	const string viewer = "Katana/main/Editor/Viewer";
 	const string popups = "Katana/popups/Popup/";
+
+	// Ends the program, so that its socket does not outlive the test.
+	public void Dispose()
+	{
+		PlayerLoop.Quit();
+	}
 
 	static void LogIn(bool builderBought)
 	{

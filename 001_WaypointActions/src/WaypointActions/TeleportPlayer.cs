@@ -13,6 +13,7 @@ namespace WaypointActions
 		private Waypoint waypoint2;
 		private bool helper;
 		private float syncTime;
+		private float previousPercent = float.MinValue;
 
 		public BoostPlayerEvent(BoostPlayer action, PlayerPreview player, Waypoint waypoint, string syncName, bool helper) : base(syncName)
 		{
@@ -70,10 +71,12 @@ namespace WaypointActions
 				if (!helper)
 				{
 					float percent = (time - beginTime - syncTime) / (length - syncTime);
-					if (percent >= 0f && percent <= 1f)
+					// a jump over an end of the lift still sets that end
+					if (!(percent < 0f && previousPercent < 0f || percent > 1f && previousPercent > 1f))
 					{
 						player.transform.position = Vector3.Lerp(waypoint1.transform.position, waypoint2.transform.position, percent);
 					}
+					previousPercent = percent;
 				}
 			}
 		}

@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The player dialog's widgets, which the Unity scene held: the player's settings and layout, the grenade slots,
-// the role presets of each side, and the popup that names a new preset.
+// Builder widgets that the Unity scene held: the player dialog's settings and layout, grenade slots, the role presets
+// of each side with the popup that names a new one, and the input of the selected area's label.
 static partial class Program
 {
 	/// <summary>
@@ -15,7 +15,7 @@ static partial class Program
 	/// A change of the layout, and the dialog's opening, refresh the price (OnLayoutChanged). ctRolePresets and
 	/// tRolePresets list KeyBindings' presets of their side, each with its name, SelectRole and DeleteRole.
 	/// </summary>
-	static void PlayerDialog(GameObject ui, List<GameObject> roots)
+	static void EditorWidgets(GameObject ui, List<GameObject> roots)
 	{
 		var page = ui.transform.Find("DialogPlayer_Page").GetComponent<DialogPlayer_Page>();
 		var staticData = roots.Select(r => r.GetComponent<StaticData>()).First(c => c != null);
@@ -69,6 +69,10 @@ static partial class Program
 		RoleList(page.ctRolePresets, keyBindings, "ctCustomRoles");
 		RoleList(page.tRolePresets, keyBindings, "tCustomRoles");
 		NewPresetPopup(ui, page, keyBindings);
+
+		// the builder's area text is typed into; its end of edit sets the selected area's label
+		var editPage = ui.transform.Find("Edit_Page").GetComponent<Edit_Page>();
+		((InputField)Widget(editPage.gameObject, "areaText", typeof(InputField))).onEndEdit.AddListener(v => editPage.areaText = v);
 	}
 
 	// A Dropdown bound to the page's member path over one of StaticData's lists (an FSMBindingSource), filtered by the page.
