@@ -52,6 +52,11 @@ static partial class Program
 		foreach (var member in new[] { "dataSource", "pathName" })
 			roster.template.Find("name").GetComponent<FSMTextBinding>().bindingSteps.Add(new MemberReflectionBindingStep { memberName = member });
 		Bound<FSMButtonBinding>(roster.template.gameObject, "OnFSM_Button_SelectPath", new ReferenceContext { targetContext = edit }).methodName = "OnFSM_Button_SelectPath";
+		// During play an entry shows its player dead, with the bomb or the hostage, and his grenades.
+		foreach (var flag in new[] { "isDead", "hasBomb", "hasHostage" })
+			Bound<SetActiveBinding>(roster.template.gameObject, flag, new ListBoxItemDataContext(), "dataSource", flag);
+		for (int slot = 1; slot <= 4; slot++)
+			Bound<WeaponSpriteBinding>(roster.template.gameObject, "grenade" + slot, new ListBoxItemDataContext(), "dataSource", "grenade" + slot);
 		if (add != null)
 			Bound<FSMButtonBinding>(roster.trailer.gameObject, add, new ReferenceContext { targetContext = edit }).methodName = add;
 		return roster.GetComponent<FSMListBoxBinding>();

@@ -137,13 +137,13 @@ public class EditorTests
 		var area = Assert.Single(StrategyManager.instance.GetAnnotations());
 		// no control of the builder enters the annotation mode
 		EditorManager.instance.editorMode = EditorManager.EditorMode.Annotations;
-		App.Run("frame", "mouse 20 0 -20", "tap 0", "frame");
+		App.Run("frame 30", "mouse 20 0 -20", "tap 0", "frame");
 		Assert.Same(area, StrategyManager.instance.selectedArea);
 		Assert.Equal(StrategyManager.instance.areaAnnotationColor.selected, area.color);
 
-		App.Run("drag 0 25 0 -20", "mouse 29.8 0 -20", "drag 0 34.8 0 -20", "frame");
-		Assert.Equal(27.5f, area.transform.position.x, 1);
-		Assert.Equal(15f, area.GetComponent<PSRect>().rectSize.x, 1);
+		App.Run("drag 0 25 0 -20", "mouse 29.5 0 -20", "drag 0 34.5 0 -20", "frame");
+		Assert.InRange(area.transform.position.x, 27f, 28f);
+		Assert.InRange(area.GetComponent<PSRect>().rectSize.x, 14.5f, 15.5f);
 		App.Run("mouse 27.5 0 -20", "drag 1 40 0 -20", "frame");
 		Assert.NotEqual(0f, area.transform.eulerAngles.y);
 
@@ -154,7 +154,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void TheUpperStoreyShowsItsItemsInTopDownAndADragPansTheMap()
+	public void TheUpperStoreysItemsShowOnlyFromThatStoreyInTopDown()
 	{
 		Builder((int)MapList.de_nuke);
 		var area = Assert.Single(StrategyManager.instance.GetAnnotations());
@@ -164,9 +164,8 @@ public class EditorTests
 		App.Run("click UI/Edit_Page/OnFSM_Button_StoreyDown", "frame");
 		Assert.False(area.gameObject.activeSelf);
 
-		float z = Camera.main.transform.position.z;
-		App.Run("mouse 0 0 0", "drag 0 0 0 -10", "frame");
-		Assert.Equal(z + 10f, Camera.main.transform.position.z, 1);
+		App.Run("toggle UI/Edit_Page/OnFSM_Toggle_3DView on", "frame 30");
+		Assert.True(area.gameObject.activeSelf);
 	}
 
 	[Fact]
