@@ -137,8 +137,10 @@ public class PMServer : MonoBehaviour
 			user = request.response.body[0];
 		} else {
 			user = null;
-			if (request.response != null)
+			if (request.response != null) {
+				sessionId = null;
 				ServerDispatcher.instance.OnVerifySessionFailed();
+			}
 		}
 	}
 

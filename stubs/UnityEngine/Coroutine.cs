@@ -53,10 +53,13 @@ namespace UnityEngine
 			owner.coroutines.Remove(this);
 		}
 
+		// A coroutine resumes in a later frame than the one it yielded in.
 		internal bool Ready()
 		{
+			if (Time.frameCount <= yieldFrame)
+				return false;
 			if (waitingFor == null)
-				return Time.frameCount > yieldFrame;
+				return true;
 			if (waitingFor is WaitForSeconds)
 				return Time.time >= resumeTime;
 			if (waitingFor is Coroutine c)

@@ -25,7 +25,6 @@ static class App
 
 	public static void Start(bool builderBought = false)
 	{
-		PlayerLoop.Quit();
 		Scene.Reset();
 		server.SetBuilderPurchase(1, builderBought);
 		Program.BuildScene();

@@ -26,6 +26,11 @@ public class ServerFlowTests : IDisposable
 	static void LogIn(bool builderBought)
 	{
 		App.Start(builderBought);
+		LogInWithEmail();
+	}
+
+	static void LogInWithEmail()
+	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
 	}
@@ -35,11 +40,8 @@ public class ServerFlowTests : IDisposable
 	{
 		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname " + name, "type UI/DialogStrategy_Page/strategycomment Rush B", "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active(builder));
+		App.Run("click UI/Edit_Page/OnFSM_Button_AddPathCT", "frame", "mouse -30 0 -30", "tap 1", "mouse -30 0 -10", "tap 1", "frame");
 		var manager = StrategyManager.instance;
-		manager.AddPath(PlayerSide.CounterTerrorist);
-		PlayerLoop.Frame();
-		manager.selectedPath.AddWaypoint(new Vector3(-30, 0, -30));
-		manager.selectedPath.AddWaypoint(new Vector3(-30, 0, -10));
 		manager.selectedPath.waypoints[1].AddAction(new HoldPosition { waitTime = 3 });
 		manager.selectedPath.defaultPlayerSettings.behaviour = PlayerBehaviour.Cautious;
 		manager.AddPath(PlayerSide.Terrorist);
@@ -232,7 +234,7 @@ public class ServerFlowTests : IDisposable
 	}
 
 	[Fact]
-	public void AnUnreachableServerShowsTheNetworkErrorAndAStaleSessionTheLoggedOutOverlay()
+	public void AnUnreachableServerShowsTheNetworkErrorAndAStaleSessionTheLoggedOutOverlayThenLoginWorks()
 	{
 		App.Start();
 		ServerDown(() =>
@@ -250,5 +252,7 @@ public class ServerFlowTests : IDisposable
 		App.Run("wait 1");
 		Assert.True(App.Active("Katana/overlays/Overlay/LoggedOut"));
 		Assert.True(App.Active("Katana/main/Home/Offline"));
+		LogInWithEmail();
+		Assert.True(App.Active("Katana/main/Home/Online"));
 	}
 }

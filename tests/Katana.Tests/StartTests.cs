@@ -112,7 +112,6 @@ public class StartTests
 	{
 		Assert.False(App.Active("Katana/topmost/UpdateAvailable"));
 
-		PlayerLoop.Quit();
 		Scene.Reset();
 		Program.BuildScene();
 		UIDataAccess.instance.versionNumber = 0.9f;
