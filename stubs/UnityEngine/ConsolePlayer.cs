@@ -110,6 +110,9 @@ namespace UnityEngine
 				case "mouse":
 					Input.SetMousePosition(ScreenPoint(args));
 					return 1;
+				case "scroll":
+					Input.mouseScrollDelta = new Vector2(0, Number(Arg(args, 0)));
+					return 1;
 				case "press":
 				case "release":
 					Input.SetKey(Button(args), name == "press");

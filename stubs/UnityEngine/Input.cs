@@ -88,7 +88,8 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return position; } }
 
 		// The console's pointer has no wheel.
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
+		// The wheel's turn this frame (the console player's scroll command).
+		public static Vector2 mouseScrollDelta { get; internal set; }
 
 		public static bool simulateMouseWithTouches { get; set; } = true;
 
@@ -146,6 +147,7 @@ namespace UnityEngine
 		{
 			down.Clear();
 			up.Clear();
+			mouseScrollDelta = Vector2.zero;
 			positionAtFrameStart = position;
 		}
 

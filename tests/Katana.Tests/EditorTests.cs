@@ -219,4 +219,19 @@ public class EditorTests
 		App.Run("click UI/Edit_Page/OnFSM_Button_3DTopDown", "frame 30");
 		Assert.Equal(90f, Camera.main.transform.eulerAngles.x, 1);
 	}
+
+	[Fact]
+	public void ScrollingZoomsAfterWhichALeftDragPansAndScaleToFitReturns()
+	{
+		Builder();
+		App.Run("mouse 0 0 0", "scroll 5", "scroll 5", "frame 2");
+		Assert.True(CameraControl.instance.zoom > 1.5f);
+
+		var before = Camera.main.transform.position;
+		App.Run("mouse 0 0 0", "drag 0 10 0 0", "frame 2");
+		Assert.NotEqual(before.x, Camera.main.transform.position.x, 1);
+
+		App.Run("click UI/Edit_Page/OnFSM_Button_ScaleToFit", "frame 2");
+		Assert.Equal(1f, CameraControl.instance.zoom, 2);
+	}
 }
