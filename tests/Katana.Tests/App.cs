@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 // The program as a person runs it: the scene its start builds, commands through its console player,
@@ -7,7 +11,7 @@ using UnityEngine;
 static class App
 {
 	public const int port = 5181;
-	static readonly StrategyServer server = new StrategyServer();
+	public static readonly StrategyServer server = new StrategyServer();
 	static StringWriter output;
 
 	// Before any test: the program's settings point at this machine.
@@ -52,5 +56,38 @@ static class App
 	public static bool Active(string path)
 	{
 		return GameObject.Find("UI/" + path) != null;
+	}
+
+	// A session the website logged in at the server, as its links carry.
+	public static string LoggedInSession()
+	{
+		using (var http = new HttpClient())
+		{
+			string api = "http://127.0.0.1:" + port + "/v1.0/";
+			var session = JsonNode.Parse(http.GetStringAsync(api + "users/session").Result)["body"][0]["session_token"].ToString();
+			var login = new StringContent("{\"email\":\"player@example.com\",\"password\":\"katana\"}", Encoding.UTF8);
+			http.PostAsync(api + "users/login?session_token=" + session, login).Result.EnsureSuccessStatusCode();
+			return session;
+		}
+	}
+
+	// The website's link, as the browser hands it to the program's socket once that listens.
+	public static void SendLink(string link)
+	{
+		WaitFor(() => Sent(link));
+	}
+
+	static bool Sent(string link)
+	{
+		try
+		{
+			using (var client = new TcpClient("127.0.0.1", 13000))
+				client.GetStream().Write(Encoding.ASCII.GetBytes(link));
+			return true;
+		}
+		catch (SocketException)
+		{
+			return false;
+		}
 	}
 }

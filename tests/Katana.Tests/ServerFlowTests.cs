@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -65,7 +64,7 @@ public class ServerFlowTests : IDisposable
 	{
 		LogIn(true);
 		BuildStrategy("First");
-		string session = LoggedInSession();
+		string session = App.LoggedInSession();
 		foreach (var name in new[] { "First", "Second" })
 		{
 			StrategyManager.instance.strategy.name = name;
@@ -76,36 +75,11 @@ public class ServerFlowTests : IDisposable
 		App.Start();
 	}
 
-	static string LoggedInSession()
-	{
-		using (var http = new HttpClient())
-		{
-			var session = JsonNode.Parse(http.GetStringAsync(api + "users/session").Result)["body"][0]["session_token"].ToString();
-			var login = new StringContent("{\"email\":\"player@example.com\",\"password\":\"katana\"}", Encoding.UTF8);
-			http.PostAsync(api + "users/login?session_token=" + session, login).Result.EnsureSuccessStatusCode();
-			return session;
-		}
-	}
-
 	// The website's link, as the browser hands it to the program's socket once that listens; then the frames of its answers.
 	static void SendLink(string link, Func<bool> until)
 	{
-		App.WaitFor(() => Sent(link));
+		App.SendLink(link);
 		App.WaitFor(until);
-	}
-
-	static bool Sent(string link)
-	{
-		try
-		{
-			using (var client = new TcpClient("127.0.0.1", 13000))
-				client.GetStream().Write(Encoding.ASCII.GetBytes(link));
-			return true;
-		}
-		catch (SocketException)
-		{
-			return false;
-		}
 	}
 
 	static string StrategyName()
@@ -121,7 +95,7 @@ public class ServerFlowTests : IDisposable
 
 	static void ServerDown(Action during)
 	{
-		var server = (StrategyServer)typeof(App).GetField("server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		var server = App.server;
 		server.Stop();
 		try
 		{
@@ -158,13 +132,13 @@ public class ServerFlowTests : IDisposable
 		int id = (int)typeof(PMServer).GetField("strategyId", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
 		App.Start();
-		SendLink("katana://" + LoggedInSession() + "/editstrategy/" + id, () => App.Active(viewer + "/View"));
+		SendLink("katana://" + App.LoggedInSession() + "/editstrategy/" + id, () => App.Active(viewer + "/View"));
 		Assert.True(App.Active(viewer + "/View"));
 		Assert.Equal(Content(saved), Content(StrategyManager.instance.Serialize()));
 		Assert.Contains("Player 1", App.Run("show StrategyManager/CT"));
 
 		App.Start(true);
-		string session = LoggedInSession();
+		string session = App.LoggedInSession();
 		SendLink("katana://" + session + "/editstrategy/" + id, () => App.Active(builder));
 		Assert.True(App.Active(builder + "/Path"));
 		SendLink("katana://" + session + "/viewstrategy/" + id, () => App.Active(viewer));
@@ -175,7 +149,7 @@ public class ServerFlowTests : IDisposable
 	public void PlaybookLinkOpensItsFirstStrategyAndNextAndPreviousWalkItsStrategies()
 	{
 		SeedStrategies1And2();
-		SendLink("katana://" + LoggedInSession() + "/viewplaybook/1", () => App.Active(viewer));
+		SendLink("katana://" + App.LoggedInSession() + "/viewplaybook/1", () => App.Active(viewer));
 		Assert.True(App.Active(viewer + "/Playbook"));
 		Assert.Equal("First", StrategyName());
 
@@ -193,7 +167,7 @@ public class ServerFlowTests : IDisposable
 	public void LobbyLinkOpensAsCaptainWhoseGoPlaysFromTheCurrentTimeAndAsMember()
 	{
 		SeedStrategies1And2();
-		string session = LoggedInSession();
+		string session = App.LoggedInSession();
 		SendLink("katana://" + session + "/viewlobby/1", () => App.Active(viewer));
 		Assert.True(App.Active(viewer + "/Lobby/Captain"));
 		Assert.Equal("First", StrategyName());

@@ -1,7 +1,3 @@
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -44,38 +40,6 @@ public class StartTests
 		Assert.False(App.Active("MainLoggedIn_Page/btnCreateStrategy"));
 	}
 
-	static string LoggedInSession()
-	{
-		using (var http = new HttpClient())
-		{
-			string api = "http://127.0.0.1:" + App.port + "/v1.0/";
-			var session = JsonNode.Parse(http.GetStringAsync(api + "users/session").Result)["body"][0]["session_token"].ToString();
-			var login = new StringContent("{\"email\":\"player@example.com\",\"password\":\"katana\"}", Encoding.UTF8);
-			http.PostAsync(api + "users/login?session_token=" + session, login).Result.EnsureSuccessStatusCode();
-			return session;
-		}
-	}
-
-	// The website's link, as the browser hands it to the program's socket once that listens.
-	static void SendLink(string link)
-	{
-		App.WaitFor(() => Sent(link));
-	}
-
-	static bool Sent(string link)
-	{
-		try
-		{
-			using (var client = new TcpClient("127.0.0.1", 13000))
-				client.GetStream().Write(Encoding.ASCII.GetBytes(link));
-			return true;
-		}
-		catch (SocketException)
-		{
-			return false;
-		}
-	}
-
 	[Fact]
 	public void LoginThroughTheWebsiteWaitsForTheLinkThatBringsTheSession()
 	{
@@ -83,11 +47,11 @@ public class StartTests
 		Assert.Contains("OpenURL http://strategy-app.example/app/fe/login/steam", shown);
 		Assert.True(App.Active("Katana/overlays/Overlay/WaitForServer"));
 
-		SendLink("katana://unknown-session/loginsuccess");
+		App.SendLink("katana://unknown-session/loginsuccess");
 		App.WaitFor(() => App.Active("Katana/overlays/Overlay/LoggedOut"));
 		Assert.True(App.Active("Katana/overlays/Overlay/LoggedOut"));
 
-		SendLink("katana://" + LoggedInSession() + "/loginsuccess");
+		App.SendLink("katana://" + App.LoggedInSession() + "/loginsuccess");
 		App.WaitFor(() => App.Active(online));
 		Assert.True(App.Active(online));
 	}
@@ -95,7 +59,7 @@ public class StartTests
 	[Fact]
 	public void OnlineHomeLinksOpenTheWebsiteAndLogoutReturnsOffline()
 	{
-		SendLink("katana://" + LoggedInSession() + "/loginsuccess");
+		App.SendLink("katana://" + App.LoggedInSession() + "/loginsuccess");
 		App.WaitFor(() => App.Active(online));
 
 		string shown = App.Run("click UI/MainLoggedIn_Page/OnFSM_Button_Account", "click UI/MainLoggedIn_Page/OnFSM_Button_Marketplace", "click UI/MainLoggedIn_Page/OnFSM_Button_BuyBuilder", "click UI/MainLoggedIn_Page/OnFSM_Button_Logout");
