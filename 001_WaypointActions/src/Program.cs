@@ -75,6 +75,7 @@ public static partial class Program
 		TeamDropdowns(ui);
 		CreateButton(ui);
 		Rosters(ui);
+		Holders(ui);
 		roots.Add(ui);
 		previewManager.timeLineSlider = ui.transform.Find("EditorViewer_Page/OnTimeLineSliderChanged").GetComponent<Slider>();
 		dataAccess.timelineSlider = previewManager.timeLineSlider;
@@ -214,7 +215,7 @@ public static partial class Program
 				foreach (var parent in parents)
 					EventWidget(parent, method.Name, button);
 			}
-			else if (method.IsPublic && method.DeclaringType == type && method.ReturnType == typeof(void) && IsSceneCallback(method.Name))
+			else if (method.IsPublic && method.DeclaringType == type && method.ReturnType == typeof(void) && IsSceneCallback(method.Name) && type != typeof(ServerDispatcher))
 				CallbackWidget(page, method);
 		}
 	}
@@ -238,6 +239,34 @@ public static partial class Program
 			else if (widgets && typeof(FSMDataBindingBase).IsAssignableFrom(field.FieldType))
 				field.SetValue(owner, Bound(owner.gameObject, field.Name, field.FieldType, new PageDataContext()));
 		}
+	}
+
+	/// <summary>
+	/// Widgets that the scene held inside an object that their page shows and hides, or on the page of the state they belong to.
+	/// The viewer's way back to the builder is there in its Preview state only, as its key is.
+	/// </summary>
+	static void Holders(GameObject ui)
+	{
+		MoveInto(ui, "MainLoggedIn_Page/btnCreateStrategy", "MainLoggedIn_Page", "OnFSM_Button_CreateNewStartegy");
+		MoveInto(ui, "MainLoggedIn_Page/btnBuyBuilder", "MainLoggedIn_Page", "OnFSM_Button_BuyBuilder");
+		MoveInto(ui, "CreateNew_Page/popupAllowed", "CreateNew_Page", "strategyName", "mapListDropdown", "OnTeamChanged", "dropdownModeCT", "dropdownModeT", "loadButton", "OnFSM_Button_CreateStrategy");
+		MoveInto(ui, "CreateNew_Page/popupNotAllowed", "CreateNew_Page", "OnFSM_Button_BuyBuilder", "OnFSM_Button_Notnow");
+		MoveInto(ui, "UIMasterController/debug_panel", "UIMasterController", "StartUIHomeOffline", "StartUIHomeOnline", "SwitchOnlineToBuilderYes", "SwitchOnlineToBuilderNo",
+			"StartUIHomeOnlineCreateNew", "StartUIEditorBuilder", "StartUIEditorViewer", "StartUIEditorPlaybook", "StartUIEditorLobby", "SwitchToBuilder");
+		MoveInto(ui, "EditorBuilder_Page", "UIMasterController", "SwitchBuilderToPath", "SwitchBuilderToNotes", "SwitchBuilderActionKillTarget", "SwitchBuilderActionGrenade",
+			"SwitchBuilderActionRotate", "SwitchBuilderActionSpecialStrafe", "SwitchToPreview");
+		var fsm = ui.GetComponent<FSM>();
+		var preview = Child(ui.transform.Find("EditorViewer_Page").gameObject, "Preview");
+		preview.SetActive(false);
+		preview.AddComponent<FSMUINodeBinding>().source = ((KatanaBuilderFSM)fsm.generatedHierarchy).Katana.main.Editor.Viewer.Preview.node;
+		MoveInto(ui, "EditorViewer_Page/Preview", "EditorViewer_Page", "OnFSM_Button_Builder");
+	}
+
+	static void MoveInto(GameObject ui, string holder, string page, params string[] widgets)
+	{
+		Transform into = ui.transform.Find(holder);
+		foreach (string widget in widgets)
+			ui.transform.Find(page + "/" + widget).SetParent(into, false);
 	}
 
 	static bool IsSceneCallback(string name)

@@ -16,7 +16,7 @@ public class ActionTests
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder/Path"));
 	}
 

@@ -15,7 +15,7 @@ public class EditorTests
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder"));
 		App.Run("frame 3");
 	}
@@ -109,7 +109,7 @@ public class EditorTests
 	public void InNoteModeARightClickAddsANoteThatATapOpensAgainAndTheViewerShowsAsAFloater()
 	{
 		Builder();
-		App.Run("click UI/UIMasterController/SwitchBuilderToNotes", "mouse 0 0 0", "tap 1", "frame 2");
+		App.Run("click UI/EditorBuilder_Page/SwitchBuilderToNotes", "mouse 0 0 0", "tap 1", "frame 2");
 		Assert.True(App.Active("Katana/dialogs/Dialog/Note/Add"));
 
 		App.Run("click UI/DialogNote_Page/OnFSM_Button_Save");
@@ -126,7 +126,7 @@ public class EditorTests
 		Assert.True(App.Active("Katana/dialogs/Dialog/Note/Edit"));
 		Assert.Contains("[InputField \"Smoke here\"]", App.Run("show UI/DialogNote_Page/note_text"));
 
-		App.Run("click UI/DialogNote_Page/OnFSM_Button_Cancel", "click UI/UIMasterController/SwitchToPreview", "frame 3", "mouse 0 0 0", "tap 0", "frame 2");
+		App.Run("click UI/DialogNote_Page/OnFSM_Button_Cancel", "click UI/EditorBuilder_Page/SwitchToPreview", "frame 3", "mouse 0 0 0", "tap 0", "frame 2");
 		Assert.True(App.Active("Katana/floaters/Note"));
 	}
 

@@ -15,7 +15,7 @@ public class PreviewTests
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + (int)map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + (int)map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder"));
 		App.Run("frame 3");
 	}
@@ -70,7 +70,7 @@ public class PreviewTests
 
 	static void Back()
 	{
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_Builder", "frame 2");
+		App.Run("click UI/EditorViewer_Page/Preview/OnFSM_Button_Builder", "frame 2");
 	}
 
 	static Vector3 At(Path path, int waypoint)
@@ -113,7 +113,7 @@ public class PreviewTests
 		Assert.Contains("playPlauseToggle [Toggle off]", App.Run("show UI/EditorViewer_Page"));
 
 		Assert.True(StrategyManager.instance.strategy.isValid);
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_Builder", "frame 2");
+		App.Run("click UI/EditorViewer_Page/Preview/OnFSM_Button_Builder", "frame 2");
 		Assert.True(App.Active("Katana/main/Editor/Builder"));
 		Assert.DoesNotContain("Player 1", App.Run("show PreviewManager"));
 	}
@@ -193,7 +193,7 @@ public class PreviewTests
 		string shown = Slide(plant + StrategyManager.instance.strategy.bombCountdownDuration + 0.5f);
 		Assert.Contains("BombExplosion(Clone)", shown);
 
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_Builder", "frame 2");
+		App.Run("click UI/EditorViewer_Page/Preview/OnFSM_Button_Builder", "frame 2");
 		ct.defaultPlayerSettings.layout.kit = true;
 		Preview();
 		Assert.Equal(5f, PreviewManager.instance.actionToTimeLine[defuse].length);

@@ -37,7 +37,7 @@ public class ServerFlowTests : IDisposable
 	// A new strategy in the builder: a CT player with two waypoints and a hold, a T player, a note and an area.
 	static void BuildStrategy(string name)
 	{
-		App.Run("click UI/UIMasterController/StartUIHomeOnlineCreateNew", "frame 2", "type UI/DialogStrategy_Page/strategyname " + name, "type UI/DialogStrategy_Page/strategycomment Rush B", "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname " + name, "type UI/DialogStrategy_Page/strategycomment Rush B", "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active(builder));
 		App.Run("click UI/Edit_Page/OnFSM_Button_AddPathCT", "frame", "mouse -30 0 -30", "tap 1", "mouse -30 0 -10", "tap 1", "frame");
 		var manager = StrategyManager.instance;
@@ -114,7 +114,7 @@ public class ServerFlowTests : IDisposable
 		BuildStrategy("Saved");
 		Assert.Equal("InfoSaveSuccessButInvalid", Save());
 
-		App.Run("click UI/AlertsPage/OnFSM_Button_OK", "click UI/EditorBuilder_Page/OnFSM_Button_Preview", "frame 2", "click UI/EditorViewer_Page/OnFSM_Button_Builder", "frame 2");
+		App.Run("click UI/AlertsPage/OnFSM_Button_OK", "click UI/EditorBuilder_Page/OnFSM_Button_Preview", "frame 2", "click UI/EditorViewer_Page/Preview/OnFSM_Button_Builder", "frame 2");
 		Assert.Equal("InfoSaveSuccessAndValid", Save());
 
 		App.Run("click UI/AlertsPage/OnFSM_Button_OK");
@@ -136,6 +136,7 @@ public class ServerFlowTests : IDisposable
 		Assert.True(App.Active(viewer + "/View"));
 		Assert.Equal(Content(saved), Content(StrategyManager.instance.Serialize()));
 		Assert.Contains("Player 1", App.Run("show StrategyManager/CT"));
+		Assert.False(App.Active("EditorViewer_Page/Preview/OnFSM_Button_Builder"));
 
 		App.Start(true);
 		string session = App.LoggedInSession();
@@ -182,6 +183,7 @@ public class ServerFlowTests : IDisposable
 		App.WaitFor(() => StrategyName() == "Second");
 		App.Run("click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainPrev");
 		App.WaitFor(() => StrategyName() == "First");
+		App.Run("wait 1");
 		Assert.True(App.Active(viewer + "/Lobby/Captain"));
 
 		SendLink("katana://" + session + "/viewlobby/2", () => App.Active(viewer + "/Lobby/Member"));
@@ -192,7 +194,7 @@ public class ServerFlowTests : IDisposable
 	[Fact]
 	public void ExitingTheBuilderAsksToSaveAndQuittingThereAsksFirst()
 	{
-		LogIn(false);
+		LogIn(true);
 		BuildStrategy("Leaving");
 		App.Run("click UI/Edit_Page/OnFSM_Button_ExitBuilder");
 		Assert.True(App.Active(popups + "AskSaveStrategy"));

@@ -41,6 +41,23 @@ public class StartTests
 	}
 
 	[Fact]
+	public void WithoutTheBuilderTheHomeScreensHoldNoWidgetThatOpensIt()
+	{
+		Assert.False(App.Active("ServerDispatcher/OnLoginSuccessful"));
+		Assert.False(App.Active("UIMasterController/debug_panel/StartUIEditorBuilder"));
+		Assert.False(App.Active("EditorBuilder_Page/SwitchBuilderToPath"));
+
+		App.Run("click UI/Login_Page/OnFSM_Button_Continue", "frame 2");
+		Assert.True(App.Active("CreateNew_Page/popupNotAllowed/OnFSM_Button_Notnow"));
+		Assert.False(App.Active("CreateNew_Page/popupAllowed/OnFSM_Button_CreateStrategy"));
+
+		App.Run("click UI/CreateNew_Page/popupNotAllowed/OnFSM_Button_Notnow", "click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
+		App.WaitFor(() => App.Active(online));
+		Assert.True(App.Active("MainLoggedIn_Page/btnBuyBuilder/OnFSM_Button_BuyBuilder"));
+		Assert.False(App.Active("MainLoggedIn_Page/btnCreateStrategy/OnFSM_Button_CreateNewStartegy"));
+	}
+
+	[Fact]
 	public void LoginThroughTheWebsiteWaitsForTheLinkThatBringsTheSession()
 	{
 		string shown = App.Run("click UI/Login_Page/OnFSM_Button_LoginSteam");
@@ -62,7 +79,7 @@ public class StartTests
 		App.SendLink("katana://" + App.LoggedInSession() + "/loginsuccess");
 		App.WaitFor(() => App.Active(online));
 
-		string shown = App.Run("click UI/MainLoggedIn_Page/OnFSM_Button_Account", "click UI/MainLoggedIn_Page/OnFSM_Button_Marketplace", "click UI/MainLoggedIn_Page/OnFSM_Button_BuyBuilder", "click UI/MainLoggedIn_Page/OnFSM_Button_Logout");
+		string shown = App.Run("click UI/MainLoggedIn_Page/OnFSM_Button_Account", "click UI/MainLoggedIn_Page/OnFSM_Button_Marketplace", "click UI/MainLoggedIn_Page/btnBuyBuilder/OnFSM_Button_BuyBuilder", "click UI/MainLoggedIn_Page/OnFSM_Button_Logout");
 
 		Assert.Contains("OpenURL http://strategy-app.example/app/fe/en/profile/me", shown);
 		Assert.Contains("OpenURL http://strategy-app.example/app/fe/en/marketplace", shown);
