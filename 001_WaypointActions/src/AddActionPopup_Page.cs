@@ -211,6 +211,7 @@ public class AddActionPopup_Page : FSMPage<KatanaBuilderFSM>
     [FSMButtonEvent]
     private void OnFSM_Button_SpecialStrafe()
     {
+        EditorWaypointInput.instance.actionParamFloat = new WaypointActions.SpecialMove().length;
         EditorWaypointInput.instance.targetAction = EditorWaypointInput.TargetAction.NewSpecialStrafe;
         ClosePopup();
     }

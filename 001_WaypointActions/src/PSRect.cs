@@ -61,6 +61,8 @@ public class PSRect : PSMonoBehaviour {
 		rightPan.Panned += RightPan_Panned;
 		GetComponent<TouchScript.Gestures.TapGesture>().Tapped += PSRect_Tapped;
 		collider = GetComponent<Collider>();
+		Destroy(collider);
+		collider = null;
 		editable = false;
 	}
 

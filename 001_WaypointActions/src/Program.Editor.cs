@@ -75,6 +75,26 @@ static partial class Program
 		((InputField)Widget(editPage.gameObject, "areaText", typeof(InputField))).onEndEdit.AddListener(v => editPage.areaText = v);
 	}
 
+	/// <summary>
+	/// The dialogs' tab fields are their tab toggles, one widget each as in the scene.
+	/// </summary>
+	static void Tabs(GameObject ui)
+	{
+		var player = ui.transform.Find("DialogPlayer_Page").GetComponent<DialogPlayer_Page>();
+		player.tabGeneralToggle = Tab(player, "tabGeneralToggle", "OnFSM_Toggle_TabGeneral");
+		player.tabRoleToggle = Tab(player, "tabRoleToggle", "OnFSM_Toggle_TabPresets");
+		var config = ui.transform.Find("DialogConfig_Page").GetComponent<DialogConfig_Page>();
+		config.tabHotkeys = Tab(config, "tabHotkeys", "OnFSM_Toggle_TabHotkeys");
+		config.tabColors = Tab(config, "tabColors", "OnFSM_Toggle_TabColors");
+		config.tabControl = Tab(config, "tabControl", "OnFSM_Toggle_TabControl");
+	}
+
+	static Toggle Tab(FSMPage page, string field, string toggle)
+	{
+		UnityEngine.Object.DestroyImmediate(page.transform.Find(field).gameObject);
+		return page.transform.Find(toggle).GetComponent<Toggle>();
+	}
+
 	// A Dropdown bound to the page's member path over one of StaticData's lists (an FSMBindingSource), filtered by the page.
 	static void ItemDropdown(DialogPlayer_Page page, string name, StaticData staticData, string list, params string[] path)
 	{
@@ -82,6 +102,12 @@ static partial class Program
 		dropdown.filterContainer = page;
 		Bound<FSMBindingSource>(page.gameObject, name, new ReferenceContext { targetContext = staticData }, list);
 		dropdown.GetComponent<Dropdown>().onValueChanged.AddListener(v => page.OnLayoutChanged());
+		// a player without a weapon of that kind gives the binding no value: the list is filtered anew for each player
+		page.PropertyChanged += (sender, e) =>
+		{
+			if (e.PropertyName == "currentPlayer")
+				dropdown.gameObject.SendMessage("RefreshObjectList");
+		};
 	}
 
 	// A ListBox on the presets object, bound to a list of KeyBindings; an item shows the name and has the two buttons.

@@ -43,6 +43,8 @@ static partial class Program
 		builder.rosterTListboxBind = Roster(builder, "rosterTListboxBind", "tPaths", edit, "OnFSM_Button_AddPathT");
 		viewer.rosterCTListboxBind = Roster(viewer, "rosterCTListboxBind", "ctPaths", edit, null);
 		viewer.rosterTListboxBind = Roster(viewer, "rosterTListboxBind", "tPaths", edit, null);
+		// the builder's valid mark shows while the current strategy is valid
+		Bound<SetActiveBinding>(builder.gameObject, "text_valid", new ReferenceContext { targetContext = edit }, "currentStrategy", "isValid");
 	}
 
 	static FSMListBoxBinding Roster(FSMPage page, string field, string list, Edit_Page edit, string add)

@@ -48,7 +48,7 @@ public static partial class Program
 		var camera = Child(cameraControl.gameObject, "Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 80, -40);
-		camera.transform.rotation = Quaternion.Euler(60, 0, 0);
+		camera.transform.rotation = Quaternion.Euler(90, 0, 0);
 		camera.AddComponent<Camera>();
 		camera.AddComponent<MatrixBlender>();
 		cameraControl.leftTap = cameraControl.gameObject.AddComponent<TapGesture>();
@@ -75,6 +75,8 @@ public static partial class Program
 		TeamDropdowns(ui);
 		CreateButton(ui);
 		Rosters(ui);
+		Tabs(ui);
+		Overlays(ui, dataAccess);
 		Holders(ui);
 		roots.Add(ui);
 		previewManager.timeLineSlider = ui.transform.Find("EditorViewer_Page/OnTimeLineSliderChanged").GetComponent<Slider>();
@@ -251,6 +253,9 @@ public static partial class Program
 		MoveInto(ui, "MainLoggedIn_Page/btnBuyBuilder", "MainLoggedIn_Page", "OnFSM_Button_BuyBuilder");
 		MoveInto(ui, "CreateNew_Page/popupAllowed", "CreateNew_Page", "strategyName", "mapListDropdown", "OnTeamChanged", "dropdownModeCT", "dropdownModeT", "loadButton", "OnFSM_Button_CreateStrategy");
 		MoveInto(ui, "CreateNew_Page/popupNotAllowed", "CreateNew_Page", "OnFSM_Button_BuyBuilder", "OnFSM_Button_Notnow");
+		MoveInto(ui, "AddActionPopup_Page/grenadeIncediary", "AddActionPopup_Page", "OnFSM_Button_GrenadeIncendietary");
+		MoveInto(ui, "AddActionPopup_Page/grenadeMolotov", "AddActionPopup_Page", "OnFSM_Button_GrenadeMolotov");
+		MoveInto(ui, "DialogStrategy_Page/mapSelectObject", "DialogStrategy_Page", "mapSelectDropdown");
 		MoveInto(ui, "UIMasterController/debug_panel", "UIMasterController", "StartUIHomeOffline", "StartUIHomeOnline", "SwitchOnlineToBuilderYes", "SwitchOnlineToBuilderNo",
 			"StartUIHomeOnlineCreateNew", "StartUIEditorBuilder", "StartUIEditorViewer", "StartUIEditorPlaybook", "StartUIEditorLobby", "SwitchToBuilder");
 		MoveInto(ui, "EditorBuilder_Page", "UIMasterController", "SwitchBuilderToPath", "SwitchBuilderToNotes", "SwitchBuilderActionKillTarget", "SwitchBuilderActionGrenade",
@@ -260,6 +265,16 @@ public static partial class Program
 		preview.SetActive(false);
 		preview.AddComponent<FSMUINodeBinding>().source = ((KatanaBuilderFSM)fsm.generatedHierarchy).Katana.main.Editor.Viewer.Preview.node;
 		MoveInto(ui, "EditorViewer_Page/Preview", "EditorViewer_Page", "OnFSM_Button_Builder");
+	}
+
+	/// <summary>
+	/// The maximum-grenades overlay and the speed menu close as the floater does; the network-error overlay shows its message.
+	/// </summary>
+	static void Overlays(GameObject ui, UIDataAccess dataAccess)
+	{
+		PanelButton(ui.transform.Find("Katana/overlays/Overlay/InfoMaximumGrenadesReached"), "Close", () => UIOverlayController.instance.ResetUI());
+		PanelButton(ui.transform.Find("Katana/menus/Menu/Speed"), "Close", () => UIMenuController.instance.ResetUI());
+		Bound<FSMTextBinding>(ui.transform.Find("Katana/overlays/Overlay/NetworkError").gameObject, "networkError", new ReferenceContext { targetContext = dataAccess }, "networkError");
 	}
 
 	static void MoveInto(GameObject ui, string holder, string page, params string[] widgets)

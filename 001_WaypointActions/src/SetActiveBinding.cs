@@ -5,6 +5,11 @@ using FullInspector.Internal;
 [AddComponentMenu("PSCore/FSM/Set active binding")]
 public class SetActiveBinding : FSMDataBindingBase
 {
+    void Start()
+    {
+        UpdateBindingSource();
+    }
+
     protected override void UpdateBinding(object value)
     {
         if (value is bool)

@@ -89,7 +89,7 @@ public abstract class WaypointRotation : WaypointAction
         base.OnDestroyed();
 
         arrowSprite.GetComponent<SimplePanGesture>().Panned -= Target_Panned;
-        GameObject.Destroy(arrowSprite);
+        GameObject.Destroy(arrowSprite.gameObject);
 
         StrategyManager.instance.pathsChanged -= SetColors;
     }

@@ -83,7 +83,7 @@ public abstract class WaypointTarget : WaypointAction
 
         StrategyManager.instance.pathsChanged -= SetColors;
 
-        GameObject.Destroy(arrowSprite);
-        GameObject.Destroy(targetSprite);
+        GameObject.Destroy(arrowSprite.gameObject);
+        GameObject.Destroy(targetSprite.gameObject);
     }
 }

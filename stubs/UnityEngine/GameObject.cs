@@ -53,6 +53,13 @@ namespace UnityEngine
 			get { return activeSelfValue && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
 
+		// Calls the method of that name on each behaviour of the object that has it.
+		public void SendMessage(string methodName)
+		{
+			foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
+				behaviour.SendMessageTo(methodName);
+		}
+
 		public void SetActive(bool value)
 		{
 			if (value == activeSelfValue)

@@ -16,7 +16,7 @@ public class ActionTests
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectObject/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder/Path"));
 	}
 
@@ -84,14 +84,22 @@ public class ActionTests
 	public void OlderPopupsTakeATargetClickOnceListSelectAndDeleteActions()
 	{
 		Waypoint waypoint = ThirdWaypointOpen();
+		string grenades = App.Run("show UI/AddActionPopup_Page");
+		Assert.Contains("OnFSM_Button_GrenadeMolotov", grenades);
+		Assert.DoesNotContain("OnFSM_Button_GrenadeIncendietary", grenades);
 		App.Run("click UI/AddActionPopup_Page/OnFSM_Button_GrenadeSmoke", "mouse 10 0 10", "tap 0", "frame 2");
 		Assert.Equal(new[] { "Grenade Smoke" }, Actions(waypoint));
 		Assert.True(App.Active("Katana/main/Editor/Builder/Path"));
+		App.Run("mouse 20 0.3 30", "tap 1", "frame 2", "click UI/AddActionPopup_Page/OnFSM_Button_SpecialStrafe", "mouse 15 0 25", "tap 0", "frame 2");
+		Assert.Equal(new WaypointActions.SpecialMove().length, waypoint.AllActions().OfType<WaypointActions.SpecialMove>().Single().length);
 
 		string shown = App.Run("mouse 20 0.3 30", "tap 1", "frame 2", "show UI/EditActionPopup_Page/actionContainer");
 		Assert.Contains("[Text \"Grenade Smoke\"]", shown);
 		App.Run("toggle UI/EditActionPopup_Page/actionContainer/actions/items/item(Clone)/OnFSM_Button_OnSelectAction on", "click UI/EditActionPopup_Page/OnFSM_Button_DeleteAction");
-		Assert.Empty(Actions(waypoint));
+		Assert.Equal(new[] { "Peek-strafe" }, Actions(waypoint));
+		// the smoke's target is gone with it: a right tap there adds a waypoint
+		App.Run("click UI/Katana/floaters/Waypoint/Close", "mouse 10 0 10", "frame", "tap 1", "frame");
+		Assert.Equal(4, waypoint.parent.waypoints.Count);
 	}
 
 	[Fact]

@@ -37,14 +37,14 @@ public class BuilderTests
 		string shown = App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "show " + dialog.TrimEnd('/'));
 		Assert.Contains("strategyname [InputField \"\"]", shown);
 		Assert.Contains("strategycomment [InputField \"\"]", shown);
-		Assert.Equal(10, GameObject.Find(dialog + "mapSelectDropdown").GetComponent<Dropdown>().options.Count);
+		Assert.Equal(10, GameObject.Find(dialog + "mapSelectObject/mapSelectDropdown").GetComponent<Dropdown>().options.Count);
 
 		App.Run("click " + dialog + "OnFSM_Button_Create", "frame 2");
 		Assert.NotEqual(Color.white, GameObject.Find(dialog + "strategyNameImage").GetComponent<Image>().color);
 		Assert.True(App.Active("Katana/main/Home/CreateNew"));
 		Assert.Null(GameObject.Find("Map"));
 
-		App.Run("type " + dialog + "strategyname Rush B", "type " + dialog + "strategycomment Fast", "select " + dialog + "mapSelectDropdown 9", "select " + dialog + "teamSelect 1", "click " + dialog + "OnFSM_Button_Create");
+		App.Run("type " + dialog + "strategyname Rush B", "type " + dialog + "strategycomment Fast", "select " + dialog + "mapSelectObject/mapSelectDropdown 9", "select " + dialog + "teamSelect 1", "click " + dialog + "OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder/Path"));
 		Assert.NotNull(GameObject.Find("Map/Hostages/Hostage"));
 		Assert.Equal(PlayerSide.Terrorist, StrategyManager.instance.strategy.side);
@@ -138,8 +138,9 @@ public class BuilderTests
 		Assert.True(App.Active("Katana/dialogs/None"));
 		Assert.Equal("Mid", StrategyManager.instance.strategy.name);
 
-		string shown = App.Run("click UI/Edit_Page/OnFSM_Button_ShowStrategy", "frame 2", "show " + dialog + "strategyname", "type " + dialog + "strategyname Long", "type " + dialog + "strategycomment Slow", "click " + dialog + "OnFSM_Button_Save", "frame");
+		string shown = App.Run("click UI/Edit_Page/OnFSM_Button_ShowStrategy", "frame 2", "show " + dialog.TrimEnd('/'), "type " + dialog + "strategyname Long", "type " + dialog + "strategycomment Slow", "click " + dialog + "OnFSM_Button_Save", "frame");
 		Assert.Contains("\"Mid\"", shown);
+		Assert.DoesNotContain("mapSelectDropdown", shown);
 		Assert.Equal("Long", StrategyManager.instance.strategy.name);
 		Assert.Equal("Slow", StrategyManager.instance.strategy.comment);
 		Assert.True(App.Active("Katana/dialogs/None"));

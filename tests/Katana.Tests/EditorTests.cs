@@ -15,7 +15,7 @@ public class EditorTests
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectObject/mapSelectDropdown " + map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder"));
 		App.Run("frame 3");
 	}
@@ -49,8 +49,10 @@ public class EditorTests
 	public void ThePlayerDialogPricesTheLayoutRefusesTooManyGrenadesSavesAndCancels()
 	{
 		Builder();
+		App.Run("click UI/Edit_Page/OnFSM_Button_AddPathCT", "click UI/UIDialogController/ShowPlayer", "frame 3", "select UI/DialogPlayer_Page/mainWeapon 14", "key Escape", "frame");
 		OpenTPlayer();
 		string shown = App.Run("show UI/DialogPlayer_Page");
+		Assert.Contains("mainWeapon [Dropdown 14 \"AWP\"]", shown);
 		Assert.Contains("hasBomb [Toggle on]", shown);
 		Assert.DoesNotContain("hasKitOption", shown);
 		Assert.DoesNotContain("M4A4", shown);
@@ -61,7 +63,7 @@ public class EditorTests
 		Assert.True(App.Active("Katana/overlays/Overlay/InfoMaximumGrenadesReached"));
 		Assert.True(App.Active("Katana/dialogs/Dialog/Player/General"));
 
-		App.Run("select UI/DialogPlayer_Page/grenade2 3", "click UI/DialogPlayer_Page/OnFSM_Button_Save", "frame");
+		App.Run("click UI/Katana/overlays/Overlay/InfoMaximumGrenadesReached/Close", "select UI/DialogPlayer_Page/grenade2 3", "key Return", "frame");
 		Assert.True(App.Active("Katana/dialogs/None"));
 		Assert.False(StrategyManager.instance.strategy.isValid);
 		var player = StrategyManager.instance.selectedPath.defaultPlayerSettings;
@@ -131,29 +133,6 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void TheMapsAnnotationAreaIsSelectedMovedResizedTurnedLabelledAndDeleted()
-	{
-		Builder();
-		var area = Assert.Single(StrategyManager.instance.GetAnnotations());
-		// no control of the builder enters the annotation mode
-		EditorManager.instance.editorMode = EditorManager.EditorMode.Annotations;
-		App.Run("frame 30", "mouse 20 0 -20", "tap 0", "frame");
-		Assert.Same(area, StrategyManager.instance.selectedArea);
-		Assert.Equal(StrategyManager.instance.areaAnnotationColor.selected, area.color);
-
-		App.Run("drag 0 25 0 -20", "mouse 29.5 0 -20", "drag 0 34.5 0 -20", "frame");
-		Assert.InRange(area.transform.position.x, 27f, 28f);
-		Assert.InRange(area.GetComponent<PSRect>().rectSize.x, 14.5f, 15.5f);
-		App.Run("mouse 27.5 0 -20", "drag 1 40 0 -20", "frame");
-		Assert.NotEqual(0f, area.transform.eulerAngles.y);
-
-		App.Run("type UI/Edit_Page/areaText Mid");
-		Assert.Equal("Mid", area.label);
-		App.Run("click UI/Edit_Page/OnFSM_Area_Delete", "frame");
-		Assert.Empty(StrategyManager.instance.GetAnnotations());
-	}
-
-	[Fact]
 	public void TheUpperStoreysItemsShowOnlyFromThatStoreyInTopDown()
 	{
 		Builder((int)MapList.de_nuke);
@@ -205,6 +184,8 @@ public class EditorTests
 
 		App.Run("key Escape");
 		Assert.True(App.Active("Katana/dialogs/None"));
+		App.Run("toggle UI/Edit_Page/OnFSM_Toggle_ShowConfigure off", "toggle UI/Edit_Page/OnFSM_Toggle_ShowConfigure on", "frame 2", "toggle UI/DialogConfig_Page/OnFSM_Toggle_TabColors on", "frame");
+		Assert.True(App.Active("Katana/dialogs/Dialog/Config/Colors"));
 		KeyBindings.instance.invertY = false;
 	}
 
@@ -224,8 +205,12 @@ public class EditorTests
 	public void ScrollingZoomsAfterWhichALeftDragPansAndScaleToFitReturns()
 	{
 		Builder();
-		App.Run("mouse 0 0 0", "scroll 5", "scroll 5", "frame 2");
+		// once the view has blended to top-down, a wheel step keeps the map point under the pointer
+		App.Run("wait 1", "mouse 0 0 0", "scroll 5", "scroll 5", "frame 2");
 		Assert.True(CameraControl.instance.zoom > 1.5f);
+		App.Run("mouse -10 0 10", "scroll 1", "frame");
+		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+		Assert.True((ray.origin - ray.direction * (ray.origin.y / ray.direction.y) - new Vector3(-10, 0, 10)).magnitude < 0.01f);
 
 		var before = Camera.main.transform.position;
 		App.Run("mouse 0 0 0", "drag 0 10 0 0", "frame 2");

@@ -15,7 +15,7 @@ public class PreviewTests
 	{
 		App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 		App.WaitFor(() => App.Active("Katana/main/Home/Online"));
-		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectDropdown " + (int)map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+		App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Mine", "select UI/DialogStrategy_Page/mapSelectObject/mapSelectDropdown " + (int)map, "click UI/DialogStrategy_Page/OnFSM_Button_Create");
 		App.WaitFor(() => App.Active("Katana/main/Editor/Builder"));
 		App.Run("frame 3");
 	}
@@ -84,6 +84,7 @@ public class PreviewTests
 		Builder();
 		Path ct = AddPlayer("CT", "-30 -30", "-30 -10");
 		Path t = AddPlayer("T", "30 30", "30 20");
+		Assert.False(App.Active("EditorBuilder_Page/text_valid"));
 		Preview();
 
 		string shown = App.Run("show UI/EditorViewer_Page");
@@ -109,12 +110,13 @@ public class PreviewTests
 		Assert.InRange(Time(), 1.9f, 2.2f);
 		App.Run("wait 1");
 		Assert.Equal(length, Time());
-		Assert.Equal(At(ct, 1), Avatar("CT"));
+		Assert.True(At(ct, 1) == Avatar("CT"), Avatar("CT").ToString());
 		Assert.Contains("playPlauseToggle [Toggle off]", App.Run("show UI/EditorViewer_Page"));
 
 		Assert.True(StrategyManager.instance.strategy.isValid);
-		App.Run("click UI/EditorViewer_Page/Preview/OnFSM_Button_Builder", "frame 2");
+		App.Run("click UI/Katana/menus/Menu/Speed/Close", "key Tab", "frame 2");
 		Assert.True(App.Active("Katana/main/Editor/Builder"));
+		Assert.True(App.Active("EditorBuilder_Page/text_valid"));
 		Assert.DoesNotContain("Player 1", App.Run("show PreviewManager"));
 	}
 
@@ -212,7 +214,10 @@ public class PreviewTests
 		Slide(kill - 0.5f);
 		Assert.False(t.isDead);
 		Assert.True(t.hasBomb);
+		string roster = App.Run("show UI/EditorViewer_Page/tPaths", "show UI/EditorViewer_Page/ctPaths");
+		Assert.Equal(new[] { "hasBomb" }, new[] { "isDead", "hasBomb", "hasHostage" }.Where(roster.Contains));
 		string shown = Slide(kill + 1f);
+		Assert.Contains("isDead", App.Run("show UI/EditorViewer_Page/tPaths"));
 		Vector3 fallen = Avatar("T");
 		Assert.InRange((fallen - At(t, 0)).magnitude, kill * PreviewManager.instance.normalSpeed - 0.1f, kill * PreviewManager.instance.normalSpeed + 0.1f);
 		Assert.True(t.isDead);

@@ -217,8 +217,7 @@ public class ServerFlowTests : IDisposable
 		{
 			App.Run("click UI/Login_Page/OnFSM_Button_LoginEmail", "type UI/DialogLogin_Page/email player@example.com", "type UI/DialogLogin_Page/password katana", "click UI/DialogLogin_Page/OnFSM_Button_Login");
 			App.WaitFor(() => App.Active("Katana/overlays/Overlay/NetworkError"));
-			App.Run("wait 1");
-			Assert.True(App.Active("Katana/overlays/Overlay/NetworkError"));
+			Assert.Contains("networkError [Text \"Connection refused", App.Run("wait 1", "show UI/Katana/overlays/Overlay/NetworkError"));
 			Assert.True(App.Active("Katana/popups/None"));
 			SendLink("katana://any-session/viewstrategy/1", () => false);
 			Assert.True(App.Active("Katana/overlays/Overlay/NetworkError"));
