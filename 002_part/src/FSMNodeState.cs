@@ -52,6 +52,19 @@ public class FSMNodeState
 		return false;
 	}
 
+	int exitsRunning;
+
+	/// <summary>
+	/// The node is exiting while the exit of one of its bindings or of their attached ones (an easer's ease-out) runs.
+	/// </summary>
+	IEnumerator Exiting(IEnumerator exit)
+	{
+		exitsRunning++;
+		isExiting = true;
+		yield return exit;
+		isExiting = --exitsRunning > 0;
+	}
+
 	/// <summary>
 	/// Runs the OnEnter or OnExit of the bindings and of their attached bindings; the blocking ones are waited for.
 	/// </summary>
@@ -67,7 +80,7 @@ public class FSMNodeState
 
 			foreach (var b in all)
 			{
-				var routine = enter ? b.OnEnter(noAnimations) : b.OnExit(noAnimations);
+				var routine = enter ? b.OnEnter(noAnimations) : Exiting(b.OnExit(noAnimations));
 				if (blocking)
 					yield return routine;
 				else

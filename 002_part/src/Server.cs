@@ -56,6 +56,7 @@ public class Server : PSMonoBehaviour
 	#endregion
 	
 	public void OnCancel() {
+		cancelInitiated = true;
 	}
 
 	#region static helpers

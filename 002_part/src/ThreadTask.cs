@@ -20,7 +20,7 @@ public class ThreadTask : Task {
 		});
 		thread.Start();
 		while(true) {
-			if (thread.ThreadState != System.Threading.ThreadState.Running)
+			if (!thread.IsAlive)
 				break;
 			yield return null;
 		}

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -95,6 +97,11 @@ namespace UnityEngine
 		{
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			component.gameObjectValue = this;
+			// as Unity's serializer does, a serialized event that the class leaves empty is an empty event
+			for (Type type = componentType; type != typeof(Component); type = type.BaseType)
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+					if (typeof(UnityEventBase).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && Cloner.IsSerialized(field) && field.GetValue(component) == null)
+						field.SetValue(component, Activator.CreateInstance(field.FieldType));
 			components.Add(component);
 			if (wake && activeInHierarchy)
 				PlayerLoop.Wake(component);

@@ -152,7 +152,7 @@ namespace UnityEngine
 			return clone;
 		}
 
-		static bool IsSerialized(FieldInfo field)
+		internal static bool IsSerialized(FieldInfo field)
 		{
 			if (field.IsStatic || field.IsInitOnly || field.IsNotSerialized || field.IsLiteral)
 				return false;

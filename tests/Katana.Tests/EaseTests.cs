@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// An FSM with the nodes Home and Panel; the Panel page eases in when its node is entered.
+// An FSM with the nodes Home and Panel; the Panel page eases in when its node is entered and out when it is left.
 public class EaseTests
 {
 	[Fact]
-	public void EaseInOfAPageMovesScalesAndFadesItToItsPlaceOverTheDuration()
+	public void EaseInOfAPageMovesScalesAndFadesItToItsPlaceAndItsEaseOutKeepsItShownUntilItEnds()
 	{
 		Scene.Reset();
 		FSMNode home = Node("Home"), panel = Node("Panel");
@@ -43,6 +43,16 @@ public class EaseTests
 		Assert.InRange(page.GetComponent<CanvasGroup>().alpha, 0.1f, 0.9f);
 		PlayerLoop.Frames(20);
 		Assert.Equal(1f, page.GetComponent<CanvasGroup>().alpha);
+
+		// leaving, the page stays shown while it eases out, then hides
+		easer.easeOuts = new List<PSEaseBase> { new PSEasePosition { relativePosition = new Vector2(0, 300), easeDuration = 1f, easeType = Ease.Linear } };
+		easer.easeOuts[0].Init(rect);
+		home.TraverseHereNonPersistent(fsm);
+		PlayerLoop.Frames(15);
+		Assert.True(page.activeSelf);
+		Assert.InRange(rect.localPosition.y, 140f, 160f);
+		PlayerLoop.Frames(20);
+		Assert.False(page.activeSelf);
 	}
 
 	static FSMNode Node(string name)

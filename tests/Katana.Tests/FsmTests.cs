@@ -164,8 +164,13 @@ public class FsmTests
 	}
 
 	[Fact]
-	public void UINodeBindingObjectIsActiveExactlyWhileItsStateIs()
+	public void UINodeBindingObjectIsActiveExactlyWhileItsStateIsAndAnEventBindingCallsItsEvents()
 	{
+		var events = Child(ui, "EditEvents").AddComponent<FSMEventNodeBinding>();
+		events.source = h.edit;
+		var log = new List<string>();
+		events.onEnterEvent.AddListener(() => log.Add("enter"));
+		events.onExitEvent.AddListener(() => log.Add("exit"));
 		Start();
 		foreach (var node in new[] { h.edit, h.alert, h.home })
 		{
@@ -175,6 +180,8 @@ public class FsmTests
 				Assert.Equal(binding.sourceState.isActive, binding.gameObject.activeSelf);
 		}
 		Assert.Equal(new[] { true, false, true }, new[] { "Home", "Edit", "Alert" }.Select(n => ui.transform.Find(n).gameObject.activeSelf));
+		Assert.Equal(new[] { "enter", "exit" }, log);
+		events.OnRefresh();
 	}
 
 	[Fact]

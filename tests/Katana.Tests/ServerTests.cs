@@ -5,30 +5,32 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Server posts a request as JSON over HTTP and shows its popups through an FSM of the nodes Closed, Busy and Error.
+// Server posts a request as JSON over HTTP and shows its popups through an FSM of the nodes Closed, Busy, Progress and Error.
 public class ServerTests
 {
 	public class Question { public string name; }
 	public class Answer { public string greeting; }
 
 	readonly FSM fsm;
-	readonly FSMNode closed, busy, error;
+	readonly FSMNode closed, busy, progress, error;
+	readonly Server server;
 
 	public ServerTests()
 	{
 		Scene.Reset();
 		var root = ScriptableObject.CreateInstance<FSMRootContainer>();
-		root.nodes.AddRange(new[] { closed = ScriptableObject.CreateInstance<FSMNode>(), busy = ScriptableObject.CreateInstance<FSMNode>(), error = ScriptableObject.CreateInstance<FSMNode>() });
+		root.nodes.AddRange(new[] { closed = ScriptableObject.CreateInstance<FSMNode>(), busy = ScriptableObject.CreateInstance<FSMNode>(), progress = ScriptableObject.CreateInstance<FSMNode>(), error = ScriptableObject.CreateInstance<FSMNode>() });
 		var ui = new GameObject("UI");
 		ui.SetActive(false);
 		fsm = ui.AddComponent<FSM>();
 		fsm.rootContainer = root;
-		var server = new GameObject("Server").AddComponent<Server>();
+		server = new GameObject("Server").AddComponent<Server>();
 		server.popupClosed = new FSMNodeReference { fsm = fsm, node = closed };
 		server.networkBusyPopup = new FSMNodeReference { fsm = fsm, node = busy };
 		server.networkError = new FSMNodeReference { fsm = fsm, node = error };
 		server.mustLoginPopup = new FSMNodeReference();
-		server.networkProgressPopup = new FSMNodeReference();
+		server.networkProgressPopup = new FSMNodeReference { fsm = fsm, node = progress };
+		server.networkProgressSlider = new GameObject("Progress").AddComponent<UnityEngine.UI.Slider>();
 		ui.SetActive(true);
 		PlayerLoop.Frame();
 	}
@@ -77,6 +79,37 @@ public class ServerTests
 		Assert.Equal("{\"name\":\"Ann\"}", posted);
 		Assert.Equal("hello Ann", data.response.greeting);
 		Assert.True(fsm.GetState(closed).isActive);
+	}
+
+	[Fact]
+	public void CancellingTheProgressPopupEndsASlowRequestWithoutItsAnswer()
+	{
+		string url = "http://127.0.0.1:" + FreePort() + "/slow/";
+		var listener = new HttpListener();
+		listener.Prefixes.Add(url);
+		listener.Start();
+		var answer = new ManualResetEventSlim();
+		System.Threading.Tasks.Task.Run(() =>
+		{
+			var context = listener.GetContext();
+			answer.Wait(5000);
+			byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"greeting\":\"too late\"}");
+			context.Response.OutputStream.Write(body, 0, body.Length);
+			context.Response.Close();
+		});
+		var data = new Server.ServerRequestData<Question, Answer>(url, new Question { name = "Ann" });
+
+		Server.SendRequestWithProgress(data);
+		Assert.True(fsm.GetState(progress).isActive);
+		PlayerLoop.Frame();
+		server.OnCancel();
+		RunUntil(() => !fsm.GetState(progress).isActive);
+		answer.Set();
+		RunUntil(() => data.response != null || fsm.GetState(error).isActive);
+		listener.Stop();
+
+		Assert.Null(data.response);
+		Assert.True(fsm.GetState(error).isActive);
 	}
 
 	[Fact]

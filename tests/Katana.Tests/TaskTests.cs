@@ -52,6 +52,24 @@ public class TaskTests
 	}
 
 	[Fact]
+	public void ThreadTaskFinishesWhenItsThreadHasEndedThoughItSleeps()
+	{
+		bool done = false;
+		var task = new ThreadTask(() => { System.Threading.Thread.Sleep(300); done = true; }) { parent = queue };
+		queue.QueueTask(task);
+		PlayerLoop.Frames(3);
+		Assert.False(task.finished);
+
+		for (int i = 0; i < 200 && !task.finished; i++)
+		{
+			System.Threading.Thread.Sleep(10);
+			PlayerLoop.Frame();
+		}
+		Assert.True(done);
+		Assert.True(task.finished);
+	}
+
+	[Fact]
 	public void ParallelTaskFinishesWhenAllItsTasksHave()
 	{
 		var parallel = new ParallelTask();
