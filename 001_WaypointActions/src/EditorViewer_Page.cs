@@ -27,6 +27,8 @@ public class EditorViewer_Page : FSMPage<KatanaBuilderFSM>
     void Start()
     {
         PreviewManager.instance.onPlaybackChanged += PreviewManager_onPlaybackChanged;
+        // a strategy read while the viewer is open (the next of a playbook or lobby) is shown as on entering
+        StrategyManager.instance.onStrategyChanged += () => { if (isActiveAndEnabled) OnEnable(); };
     }
 
     private void PreviewManager_onPlaybackChanged()

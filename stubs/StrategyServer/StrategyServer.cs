@@ -38,7 +38,13 @@ public class StrategyServer
 		var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
 		version = data["version"];
 		foreach (var pair in data["strategies"].AsObject())
-			strategies[int.Parse(pair.Key)] = new StoredStrategy { info = pair.Value.DeepClone() };
+		{
+			// an example strategy's "data" is what the program saved for it
+			var info = pair.Value.DeepClone().AsObject();
+			var saved = info["data"];
+			info.Remove("data");
+			strategies[int.Parse(pair.Key)] = new StoredStrategy { info = info, data = saved == null ? null : saved.ToJsonString() };
+		}
 		playbooks = data["playbooks"].AsObject();
 		lobbies = data["lobbies"].AsObject();
 	}

@@ -1,8 +1,5 @@
 using System;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using WaypointActions;
@@ -11,7 +8,6 @@ using Xunit;
 // Saving, opening strategies, playbooks and lobbies by the website's links, leaving the builder, and a server that fails.
 public class ServerFlowTests : IDisposable
 {
-	static readonly string api = "http://127.0.0.1:" + App.port + "/v1.0/";
 	const string builder = "Katana/main/Editor/Builder";
 	const string viewer = "Katana/main/Editor/Viewer";
 	const string popups = "Katana/popups/Popup/";
@@ -57,22 +53,6 @@ public class ServerFlowTests : IDisposable
 			if (App.Active(popups + popup))
 				return popup;
 		return null;
-	}
-
-	// The playbook's and lobbies' strategies 1 and 2 hold what the builder saves: "First" and "Second".
-	static void SeedStrategies1And2()
-	{
-		LogIn(true);
-		BuildStrategy("First");
-		string session = App.LoggedInSession();
-		foreach (var name in new[] { "First", "Second" })
-		{
-			StrategyManager.instance.strategy.name = name;
-			var data = new JsonObject { ["data"] = StrategyManager.instance.Serialize() }.ToJsonString();
-			using (var http = new HttpClient())
-				http.PostAsync(api + "strategies/" + (name == "First" ? 1 : 2) + "/data?session_token=" + session, new StringContent(data, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
-		}
-		App.Start();
 	}
 
 	// The website's link, as the browser hands it to the program's socket once that listens; then the frames of its answers.
@@ -149,29 +129,32 @@ public class ServerFlowTests : IDisposable
 	[Fact]
 	public void PlaybookLinkOpensItsFirstStrategyAndNextAndPreviousWalkItsStrategies()
 	{
-		SeedStrategies1And2();
+		App.Start();
 		SendLink("katana://" + App.LoggedInSession() + "/viewplaybook/1", () => App.Active(viewer));
 		Assert.True(App.Active(viewer + "/Playbook"));
-		Assert.Equal("First", StrategyName());
+		Assert.Equal("Example strategy 1", StrategyName());
 
 		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookNext");
-		App.WaitFor(() => StrategyName() == "Second");
+		App.WaitFor(() => StrategyName() == "Example strategy 2");
+		// the viewer shows the strategy read while it is open: at the end its CT player stands at his own last waypoint
+		App.Run("wait 1", "slide UI/EditorViewer_Page/OnTimeLineSliderChanged 20");
+		Assert.True(new Vector3(-10, 0.3f, -30) == GameObject.Find("PreviewManager/CT/Player 1").transform.position);
 		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookNext", "wait 1");
-		Assert.Equal("Second", StrategyName());
+		Assert.Equal("Example strategy 2", StrategyName());
 		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookPrev");
-		App.WaitFor(() => StrategyName() == "First");
-		Assert.Equal("First", StrategyName());
+		App.WaitFor(() => StrategyName() == "Example strategy 1");
+		Assert.Equal("Example strategy 1", StrategyName());
 		Assert.True(App.Active(viewer + "/Playbook"));
 	}
 
 	[Fact]
 	public void LobbyLinkOpensAsCaptainWhoseGoPlaysFromTheCurrentTimeAndAsMember()
 	{
-		SeedStrategies1And2();
+		App.Start();
 		string session = App.LoggedInSession();
 		SendLink("katana://" + session + "/viewlobby/1", () => App.Active(viewer));
 		Assert.True(App.Active(viewer + "/Lobby/Captain"));
-		Assert.Equal("First", StrategyName());
+		Assert.Equal("Example strategy 1", StrategyName());
 
 		App.Run("slide UI/EditorViewer_Page/OnTimeLineSliderChanged 2", "click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainGo", "wait 0.5");
 		float time = PreviewManager.instance.timeLineSlider.value;
@@ -180,15 +163,15 @@ public class ServerFlowTests : IDisposable
 		Assert.Contains("[Toggle on]", App.Run("show UI/EditorViewer_Page/playPlauseToggle"));
 
 		App.Run("click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainNext");
-		App.WaitFor(() => StrategyName() == "Second");
+		App.WaitFor(() => StrategyName() == "Example strategy 2");
 		App.Run("click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainPrev");
-		App.WaitFor(() => StrategyName() == "First");
+		App.WaitFor(() => StrategyName() == "Example strategy 1");
 		App.Run("wait 1");
 		Assert.True(App.Active(viewer + "/Lobby/Captain"));
 
 		SendLink("katana://" + session + "/viewlobby/2", () => App.Active(viewer + "/Lobby/Member"));
 		Assert.True(App.Active(viewer + "/Lobby/Member"));
-		Assert.Equal("Second", StrategyName());
+		Assert.Equal("Example strategy 2", StrategyName());
 	}
 
 	[Fact]
