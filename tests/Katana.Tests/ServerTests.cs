@@ -53,22 +53,30 @@ public class ServerTests
 		}
 	}
 
+	// Listens at the url and answers its first request once released; posted gets what the request posted.
+	static HttpListener AnswerOnce(string url, string answer, ManualResetEventSlim release, System.Action<string> posted)
+	{
+		var listener = new HttpListener();
+		listener.Prefixes.Add(url);
+		listener.Start();
+		System.Threading.Tasks.Task.Run(() =>
+		{
+			var context = listener.GetContext();
+			posted(new StreamReader(context.Request.InputStream).ReadToEnd());
+			release.Wait(5000);
+			byte[] body = System.Text.Encoding.UTF8.GetBytes(answer);
+			context.Response.OutputStream.Write(body, 0, body.Length);
+			context.Response.Close();
+		});
+		return listener;
+	}
+
 	[Fact]
 	public void SendRequestPostsJsonAndFillsTheResponseBehindTheBusyPopup()
 	{
 		string url = "http://127.0.0.1:" + FreePort() + "/hello/";
-		var listener = new HttpListener();
-		listener.Prefixes.Add(url);
-		listener.Start();
 		string posted = null;
-		var answering = System.Threading.Tasks.Task.Run(() =>
-		{
-			var context = listener.GetContext();
-			posted = new StreamReader(context.Request.InputStream).ReadToEnd();
-			byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"greeting\":\"hello Ann\"}");
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
-		});
+		var listener = AnswerOnce(url, "{\"greeting\":\"hello Ann\"}", new ManualResetEventSlim(true), p => posted = p);
 		var data = new Server.ServerRequestData<Question, Answer>(url, new Question { name = "Ann" });
 
 		Server.SendRequest(data);
@@ -85,18 +93,8 @@ public class ServerTests
 	public void CancellingTheProgressPopupEndsASlowRequestWithoutItsAnswer()
 	{
 		string url = "http://127.0.0.1:" + FreePort() + "/slow/";
-		var listener = new HttpListener();
-		listener.Prefixes.Add(url);
-		listener.Start();
 		var answer = new ManualResetEventSlim();
-		System.Threading.Tasks.Task.Run(() =>
-		{
-			var context = listener.GetContext();
-			answer.Wait(5000);
-			byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"greeting\":\"too late\"}");
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
-		});
+		var listener = AnswerOnce(url, "{\"greeting\":\"too late\"}", answer, p => { });
 		var data = new Server.ServerRequestData<Question, Answer>(url, new Question { name = "Ann" });
 
 		Server.SendRequestWithProgress(data);
