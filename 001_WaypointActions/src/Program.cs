@@ -245,7 +245,7 @@ public static partial class Program
 
 	/// <summary>
 	/// Widgets that the scene held inside an object that their page shows and hides, or on the page of the state they belong to.
-	/// The viewer's way back to the builder is there in its Preview state only, as its key is.
+	/// The viewer's way back to the builder is there in its Preview state only, as its key is; the playbook's and the lobby captain's buttons in their states.
 	/// </summary>
 	static void Holders(GameObject ui)
 	{
@@ -260,19 +260,46 @@ public static partial class Program
 			"StartUIHomeOnlineCreateNew", "StartUIEditorBuilder", "StartUIEditorViewer", "StartUIEditorPlaybook", "StartUIEditorLobby", "SwitchToBuilder");
 		MoveInto(ui, "EditorBuilder_Page", "UIMasterController", "SwitchBuilderToPath", "SwitchBuilderToNotes", "SwitchBuilderActionKillTarget", "SwitchBuilderActionGrenade",
 			"SwitchBuilderActionRotate", "SwitchBuilderActionSpecialStrafe", "SwitchToPreview");
-		var fsm = ui.GetComponent<FSM>();
-		var preview = Child(ui.transform.Find("EditorViewer_Page").gameObject, "Preview");
-		preview.SetActive(false);
-		preview.AddComponent<FSMUINodeBinding>().source = ((KatanaBuilderFSM)fsm.generatedHierarchy).Katana.main.Editor.Viewer.Preview.node;
-		MoveInto(ui, "EditorViewer_Page/Preview", "EditorViewer_Page", "OnFSM_Button_Builder");
+		var viewer = ((KatanaBuilderFSM)ui.GetComponent<FSM>().generatedHierarchy).Katana.main.Editor.Viewer;
+		StateHolder(ui, "Preview", viewer.Preview, "OnFSM_Button_Builder");
+		StateHolder(ui, "Playbook", viewer.Playbook, "OnFSM_Button_PlaybookPrev", "OnFSM_Button_PlaybookNext");
+		StateHolder(ui, "LobbyCaptain", viewer.Lobby.Captain, "OnFSM_Button_LobbyCaptainPrev", "OnFSM_Button_LobbyCaptainNext", "OnFSM_Button_LobbyCaptainGo");
+	}
+
+	static void StateHolder(GameObject ui, string name, KatanaBuilderFSM.Node state, params string[] widgets)
+	{
+		var holder = Child(ui.transform.Find("EditorViewer_Page").gameObject, name);
+		holder.SetActive(false);
+		holder.AddComponent<FSMUINodeBinding>().source = state.node;
+		MoveInto(ui, "EditorViewer_Page/" + name, "EditorViewer_Page", widgets);
 	}
 
 	/// <summary>
-	/// The maximum-grenades overlay and the speed menu close as the floater does; the network-error overlay shows its message.
+	/// The maximum-grenades overlay and the speed menu close as the floater does; the overlay lists each grenade over its maximum, the network-error overlay shows its message.
 	/// </summary>
 	static void Overlays(GameObject ui, UIDataAccess dataAccess)
 	{
-		PanelButton(ui.transform.Find("Katana/overlays/Overlay/InfoMaximumGrenadesReached"), "Close", () => UIOverlayController.instance.ResetUI());
+		Transform grenades = ui.transform.Find("Katana/overlays/Overlay/InfoMaximumGrenadesReached");
+		PanelButton(grenades, "Close", () => UIOverlayController.instance.ResetUI());
+		// the list box's binding takes items that tell their changes, and the limits are plain pairs: the list is filled when they are set
+		var listBox = Child(grenades.gameObject, "greandeLimits").AddComponent<ListBox>();
+		listBox.scrollable = Child(listBox.gameObject, "items").transform;
+		listBox.template = Child(listBox.scrollable.gameObject, "item").transform;
+		Widget(listBox.template.gameObject, "name", typeof(Text));
+		Widget(listBox.template.gameObject, "maximum", typeof(Text));
+		listBox.template.gameObject.SetActive(false);
+		dataAccess.PropertyChanged += (sender, e) =>
+		{
+			if (e.PropertyName != "greandeLimits")
+				return;
+			listBox.ClearChildren();
+			foreach (var limit in dataAccess.greandeLimits)
+			{
+				Transform item = listBox.CreateTemplateChild();
+				item.Find("name").GetComponent<Text>().text = limit.Item1;
+				item.Find("maximum").GetComponent<Text>().text = limit.Item2.ToString();
+			}
+		};
 		PanelButton(ui.transform.Find("Katana/menus/Menu/Speed"), "Close", () => UIMenuController.instance.ResetUI());
 		Bound<FSMTextBinding>(ui.transform.Find("Katana/overlays/Overlay/NetworkError").gameObject, "networkError", new ReferenceContext { targetContext = dataAccess }, "networkError");
 	}

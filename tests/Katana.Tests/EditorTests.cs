@@ -61,6 +61,9 @@ public class EditorTests
 		Assert.Contains("\"$4300\"", App.Run("show UI/DialogPlayer_Page/totalCostText"));
 		App.Run("click UI/DialogPlayer_Page/OnFSM_Button_Save", "frame");
 		Assert.True(App.Active("Katana/overlays/Overlay/InfoMaximumGrenadesReached"));
+		string overlay = App.Run("show UI/Katana/overlays/Overlay/InfoMaximumGrenadesReached/greandeLimits/items");
+		Assert.Contains("name [Text \"HE Grenade\"]", overlay);
+		Assert.Contains("maximum [Text \"1\"]", overlay);
 		Assert.True(App.Active("Katana/dialogs/Dialog/Player/General"));
 
 		App.Run("click UI/Katana/overlays/Overlay/InfoMaximumGrenadesReached/Close", "select UI/DialogPlayer_Page/grenade2 3", "key Return", "frame");

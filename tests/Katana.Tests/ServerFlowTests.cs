@@ -117,6 +117,8 @@ public class ServerFlowTests : IDisposable
 		Assert.Equal(Content(saved), Content(StrategyManager.instance.Serialize()));
 		Assert.Contains("Player 1", App.Run("show StrategyManager/CT"));
 		Assert.False(App.Active("EditorViewer_Page/Preview/OnFSM_Button_Builder"));
+		Assert.False(App.Active("EditorViewer_Page/Playbook"));
+		Assert.False(App.Active("EditorViewer_Page/LobbyCaptain"));
 
 		App.Start(true);
 		string session = App.LoggedInSession();
@@ -132,16 +134,17 @@ public class ServerFlowTests : IDisposable
 		App.Start();
 		SendLink("katana://" + App.LoggedInSession() + "/viewplaybook/1", () => App.Active(viewer));
 		Assert.True(App.Active(viewer + "/Playbook"));
+		Assert.False(App.Active("EditorViewer_Page/LobbyCaptain"));
 		Assert.Equal("Example strategy 1", StrategyName());
 
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookNext");
+		App.Run("click UI/EditorViewer_Page/Playbook/OnFSM_Button_PlaybookNext");
 		App.WaitFor(() => StrategyName() == "Example strategy 2");
 		// the viewer shows the strategy read while it is open: at the end its CT player stands at his own last waypoint
 		App.Run("wait 1", "slide UI/EditorViewer_Page/OnTimeLineSliderChanged 20");
 		Assert.True(new Vector3(-10, 0.3f, -30) == GameObject.Find("PreviewManager/CT/Player 1").transform.position);
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookNext", "wait 1");
+		App.Run("click UI/EditorViewer_Page/Playbook/OnFSM_Button_PlaybookNext", "wait 1");
 		Assert.Equal("Example strategy 2", StrategyName());
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_PlaybookPrev");
+		App.Run("click UI/EditorViewer_Page/Playbook/OnFSM_Button_PlaybookPrev");
 		App.WaitFor(() => StrategyName() == "Example strategy 1");
 		Assert.Equal("Example strategy 1", StrategyName());
 		Assert.True(App.Active(viewer + "/Playbook"));
@@ -156,21 +159,22 @@ public class ServerFlowTests : IDisposable
 		Assert.True(App.Active(viewer + "/Lobby/Captain"));
 		Assert.Equal("Example strategy 1", StrategyName());
 
-		App.Run("slide UI/EditorViewer_Page/OnTimeLineSliderChanged 2", "click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainGo", "wait 0.5");
+		App.Run("slide UI/EditorViewer_Page/OnTimeLineSliderChanged 2", "click UI/EditorViewer_Page/LobbyCaptain/OnFSM_Button_LobbyCaptainGo", "wait 0.5");
 		float time = PreviewManager.instance.timeLineSlider.value;
 		Assert.True(PreviewManager.instance.isPlaying);
 		Assert.InRange(time, 2.1f, 4f);
 		Assert.Contains("[Toggle on]", App.Run("show UI/EditorViewer_Page/playPlauseToggle"));
 
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainNext");
+		App.Run("click UI/EditorViewer_Page/LobbyCaptain/OnFSM_Button_LobbyCaptainNext");
 		App.WaitFor(() => StrategyName() == "Example strategy 2");
-		App.Run("click UI/EditorViewer_Page/OnFSM_Button_LobbyCaptainPrev");
+		App.Run("click UI/EditorViewer_Page/LobbyCaptain/OnFSM_Button_LobbyCaptainPrev");
 		App.WaitFor(() => StrategyName() == "Example strategy 1");
 		App.Run("wait 1");
 		Assert.True(App.Active(viewer + "/Lobby/Captain"));
 
 		SendLink("katana://" + session + "/viewlobby/2", () => App.Active(viewer + "/Lobby/Member"));
 		Assert.True(App.Active(viewer + "/Lobby/Member"));
+		Assert.False(App.Active("EditorViewer_Page/LobbyCaptain"));
 		Assert.Equal("Example strategy 2", StrategyName());
 	}
 
