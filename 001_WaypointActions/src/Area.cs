@@ -197,6 +197,8 @@ public class Area : MapItem
     {
         if (textMeshFilter.sharedMesh != null)
             Destroy(textMeshFilter.sharedMesh);
+        if (bgMeshFilter.sharedMesh != null)
+            Destroy(bgMeshFilter.sharedMesh);
         Font.textureRebuilt -= RebuildForFont;
     }
 
@@ -368,7 +370,7 @@ public class Area : MapItem
         textMeshFilter.mesh = TextGenToMesh(textGenerator, 1f/settings.scaleFactor, sm.areaTextGap);
         if (textMaterial == null)
         {
-            textMaterial = Instantiate(StrategyManager.instance.areaTextMaterial);
+            textMaterial = Instantiate(sm.areaTextMaterial);
         }
         else 
             if (textMaterial.mainTexture != settings.font.material.mainTexture)

@@ -50,6 +50,10 @@ public class BombInterpolator : TimeLineInterpolator<BombState>
             if (snapshot.value.defused)
             {
                 snapshot.value.currentPosition = lastPosition;
+                if (setTime != null && snapshot.time < setTime.Value + StrategyManager.instance.strategy.bombCountdownDuration)
+                {
+                    setTime = null;
+                }
             }
 
             if (setTime == null && snapshot.value.set)

@@ -64,7 +64,11 @@ public class DialogNote_Page : FSMPage<KatanaBuilderFSM>
 	private void HandleKeyboardInput() {
 
 		if(Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) {
-			OnFSM_Button_Save();
+			if(UIDialogController.instance.IsNoteAdd()) {
+				OnFSM_Button_Save();
+			} else {
+				OnFSM_Button_Update();
+			}
 		}
 
 		if(Input.GetKeyDown(KeyCode.Escape)) {

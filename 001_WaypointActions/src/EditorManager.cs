@@ -43,7 +43,7 @@ public class EditorManager : PSMonoBehaviour
 					a.editable = false;
 				}
 			}
-			if (_editorMode == EditorMode.Callouts)
+			if (_editorMode == EditorMode.Callouts || _editorMode == EditorMode.Preview)
 			{
 				foreach(var c in StrategyManager.instance.GetCallouts())
 				{

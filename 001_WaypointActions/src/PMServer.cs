@@ -97,6 +97,7 @@ public class PMServer : MonoBehaviour
 			if (showNetworkError)
 				UIOverlayController.instance.ShowNetworkError(www.error);
 		}
+		www.Dispose();
 	}
 
 	#endregion
@@ -166,8 +167,7 @@ public class PMServer : MonoBehaviour
 	static IEnumerator CreateStrategyCoroutine() {
 		var request = ServerBindings.CreateStrategy(StrategyInfo());
 		yield return Send(request);
-		if (Succeeded(request.response))
-			strategyId = request.response.body[0];
+		strategyId = Succeeded(request.response) ? request.response.body[0] : 0;
 	}
 
 	public static void SaveStrategyData(bool showResultPopup) {

@@ -61,8 +61,6 @@ public class PSRect : PSMonoBehaviour {
 		rightPan.Panned += RightPan_Panned;
 		GetComponent<TouchScript.Gestures.TapGesture>().Tapped += PSRect_Tapped;
 		collider = GetComponent<Collider>();
-		Destroy(collider);
-		collider = null;
 		editable = false;
 	}
 

@@ -6,7 +6,7 @@ using System.ComponentModel;
 
 public class ServerBindings : MonoBehaviour
 {
-	public static readonly string serverApiBase = System.Environment.GetEnvironmentVariable("KATANA_API_BASE") ?? "http://api.strategyboard.example/v1.0/";
+	public static readonly string serverApiBase = System.Environment.GetEnvironmentVariable("KATANA_API_BASE") ?? "https://api.strategyboard.example/v1.0/";
 	public const string websiteBase = "https://strategyboard.example/";
 	public const string fireBase = "https://YOUR_FIREBASE_APP.firebaseio.com/";
 	

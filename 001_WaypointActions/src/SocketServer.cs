@@ -78,9 +78,18 @@ public class SocketServer : FSMPage<KatanaBuilderFSM>
 				StringBuilder dataSB = new StringBuilder();
 				
 				int i;
-				while ((i = stream.Read(bytes, 0, bytes.Length)) != 0)
+				try
 				{
-					dataSB.Append(System.Text.Encoding.ASCII.GetString(bytes, 0, i));
+					while ((i = stream.Read(bytes, 0, bytes.Length)) != 0)
+					{
+						dataSB.Append(System.Text.Encoding.ASCII.GetString(bytes, 0, i));
+					}
+				}
+				catch (System.IO.IOException e)
+				{
+					Debug.LogException(e);
+					client.Close();
+					continue;
 				}
 
 				client.Close();

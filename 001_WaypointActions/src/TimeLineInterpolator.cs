@@ -48,7 +48,7 @@ public abstract class TimeLineInterpolator<T> : TimeLineInterpolator where T : c
 		for(int i = 0; i < snapshots.Count - 1; ++i) {
 			if(snapshots[i].time <= time && snapshots[i + 1].time >= time) {
 				float range = snapshots[i + 1].time - snapshots[i].time;
-				float factor = (time - snapshots[i].time) / range;
+				float factor = range > 0f ? (time - snapshots[i].time) / range : 1f;
 				return Interpolate( snapshots[i].value, snapshots[i + 1].value, factor );
 			}
 		}

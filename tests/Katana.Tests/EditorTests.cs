@@ -130,9 +130,25 @@ public class EditorTests
 		App.Run("mouse 0 0 0", "tap 0", "frame 2");
 		Assert.True(App.Active("Katana/dialogs/Dialog/Note/Edit"));
 		Assert.Contains("[InputField \"Smoke here\"]", App.Run("show UI/DialogNote_Page/note_text"));
+		// Enter in the edit dialog updates the note
+		App.Run("type UI/DialogNote_Page/note_text Smoke there", "key Return", "frame");
+		Assert.Equal("Smoke there", Assert.Single(StrategyManager.instance.GetCallouts()).text);
 
-		App.Run("click UI/DialogNote_Page/OnFSM_Button_Cancel", "click UI/EditorBuilder_Page/SwitchToPreview", "frame 3", "mouse 0 0 0", "tap 0", "frame 2");
+		App.Run("mouse 0 0 0", "tap 0", "frame 2", "click UI/DialogNote_Page/OnFSM_Button_Cancel", "click UI/EditorBuilder_Page/SwitchToPreview", "frame 3", "mouse 0 0 0", "tap 0", "frame 2");
 		Assert.True(App.Active("Katana/floaters/Note"));
+	}
+
+	[Fact]
+	public void InAnnotationModeARightClickAddsAnAreaThatALeftDragMoves()
+	{
+		Builder();
+		EditorManager.instance.editorMode = EditorManager.EditorMode.Annotations;
+		App.Run("mouse 10 0 10", "tap 1", "frame 2");
+		var area = StrategyManager.instance.GetAnnotations().Last();
+		Assert.True(area.editable);
+
+		App.Run("mouse 10 1 10", "drag 0 20 1 10", "frame");
+		Assert.InRange(area.transform.position.x, 19f, 21f);
 	}
 
 	[Fact]

@@ -149,6 +149,24 @@ public class ModelTests
 		Assert.Equal(new[] { flash, smoke, flash }, layout.grenades);
 	}
 
+	class Wait : TimeLineEventBase
+	{
+		protected override float CalculateLength(TimeLine timeLine) { return 2f; }
+	}
+
+	[Fact]
+	public void ASequenceBegunLaterIsAsLongAsItsEventsAndEndsTheTimelineThen()
+	{
+		var timeLine = new TimeLine();
+		var sequence = new TimeLineSequence { beginTime = 5f };
+		sequence.events.Add(new Wait());
+		sequence.events.Add(new Wait());
+		timeLine.sequences.Add(sequence);
+		timeLine.Build();
+		Assert.Equal(4f, sequence.length);
+		Assert.Equal(9f, timeLine.length);
+	}
+
 	[Fact]
 	public void AnUnselectedPathsColourIsLighterAndPaler()
 	{

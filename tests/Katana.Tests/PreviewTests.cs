@@ -192,13 +192,20 @@ public class PreviewTests
 		Assert.Contains("It's a no-go for CT team.", Errors("CT"));
 		Assert.Contains("countDown [Text \"01:54\"]", Slide(1f));
 		Assert.Contains("countDown [Text \"00:39\"]", Slide(plant + 1f));
-		string shown = Slide(plant + StrategyManager.instance.strategy.bombCountdownDuration + 0.5f);
-		Assert.Contains("BombExplosion(Clone)", shown);
+		float explosion = plant + StrategyManager.instance.strategy.bombCountdownDuration + 0.5f;
+		// defused before the countdown ends: no explosion
+		Assert.DoesNotContain("BombExplosion(Clone)", Slide(explosion));
 
 		App.Run("click UI/EditorViewer_Page/Preview/OnFSM_Button_Builder", "frame 2");
 		ct.defaultPlayerSettings.layout.kit = true;
 		Preview();
 		Assert.Equal(5f, PreviewManager.instance.actionToTimeLine[defuse].length);
+
+		Back();
+		ct.waypoints[1].transform.position = At(t, 1) + new Vector3(5f, 0f, 0f);
+		Preview();
+		Assert.Contains("The bomb is elsewhere.", Errors("CT"));
+		Assert.Contains("BombExplosion(Clone)", Slide(explosion));
 	}
 
 	[Fact]

@@ -100,6 +100,15 @@ public class ServerFlowTests : IDisposable
 		App.Run("click UI/AlertsPage/OnFSM_Button_OK");
 		ServerDown(() => Assert.Equal("InfoSaveFailed", Save()));
 		Assert.True(App.Active("Katana/overlays/None"));
+
+		// a strategy that could not be created is not saved over the one before
+		App.Run("click UI/AlertsPage/OnFSM_Button_OK", "click UI/Edit_Page/OnFSM_Button_ExitBuilder", "click UI/AskSaveStrategyOnExit_Page/OnFSM_Button_NoSave");
+		ServerDown(() =>
+		{
+			App.Run("click UI/MainLoggedIn_Page/btnCreateStrategy", "frame 2", "type UI/DialogStrategy_Page/strategyname Unsaved", "click UI/DialogStrategy_Page/OnFSM_Button_Create");
+			App.WaitFor(() => App.Active(builder));
+		});
+		Assert.Equal("InfoSaveFailed", Save());
 	}
 
 	[Fact]

@@ -35,6 +35,7 @@ namespace WaypointActions
         protected override bool PostIterate(TimeLine timeLine, TimeLineIterationState state)
         {
             int nextIndex = waypoint1.transform.GetSiblingIndex() + 1;
+            waypoint2 = null;
             if (nextIndex < waypoint1.transform.parent.childCount)
             {
                 waypoint2 = waypoint1.transform.parent.GetChild(nextIndex).GetComponent<Waypoint>();
