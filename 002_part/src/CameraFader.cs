@@ -40,6 +40,7 @@ public class CameraFader : MonoBehaviour {
 
 		cam1.targetTexture = null;
 		tex.Release ();
+		Destroy (tex);
 
 		cam1.gameObject.SetActive (false);
 		targetImage.gameObject.SetActive (false);

@@ -9,7 +9,8 @@ public class EnumeratorTask : Task {
         this.enumerator = enumerator;
         if (UnityEngine.Application.isEditor) {
             name = enumerator.GetType().FullName;
-            name = name.Substring(0, name.IndexOf(">")).Replace("+<", ":");
+            if (name.Contains(">"))
+                name = name.Substring(0, name.IndexOf(">")).Replace("+<", ":");
         }
     }
 

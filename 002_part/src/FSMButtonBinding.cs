@@ -21,7 +21,7 @@ public class FSMButtonBinding : FSMDataBindingBase
 
 		InitMethodInfo();
 
-		userListBoxItemParameter = methodInfo.GetParameters().Length == 1;
+		userListBoxItemParameter = methodInfo != null && methodInfo.GetParameters().Length == 1;
 	}
 
 	private void InitMethodInfo()

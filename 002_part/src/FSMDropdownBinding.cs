@@ -82,7 +82,7 @@ public class FSMDropdownBinding : FSMDataBindingBase {
         if (!(updatedListSource is IList))
         {
             listSource = null;
-            Debug.LogError("The source of FSMBindingSource is not a list, but a " + updatedListSource.GetType().Name);
+            Debug.LogError("The source of FSMBindingSource is not a list, but a " + (updatedListSource == null ? "null" : updatedListSource.GetType().Name));
             return;
         }
         else listSource = (IList)updatedListSource;
@@ -135,7 +135,7 @@ public class FSMDropdownBinding : FSMDataBindingBase {
         RefreshObjectList();
 
         if (mode == bindingMode.IntMode && value is int) dropdown.value = (int)value;
-        else if (mode == bindingMode.EnumMode && value is Enum) dropdown.value = (int)value;
+        else if (mode == bindingMode.EnumMode && value is Enum) dropdown.value = Convert.ToInt32(value);
         else if (mode == bindingMode.ObjectMode && value != null)
         {
             int i = 0;

@@ -67,10 +67,12 @@ public class FSMRawPictureUrlBinding : FSMDataBindingBase {
         if (www.error != null && www.error != string.Empty)
         {
             Debug.LogError("Server error: url: " + url + " error: " + www.error);
+            www.Dispose();
             yield break;
         }
         
         Texture2D tex = www.textureNonReadable;
         spriteHolder.sprite = (Texture)tex;
+        www.Dispose();
     }
 }

@@ -38,7 +38,7 @@ public class FSMToggleBinding : FSMDataBindingBase {
         if (mode == Mode.Event)
             InitMethodInfo();
         if (mode == Mode.Event)
-            userListBoxItemParameter = methodInfo.GetParameters().Length == 2;
+            userListBoxItemParameter = methodInfo != null && methodInfo.GetParameters().Length == 2;
 
         initialized = true;
     }
@@ -73,6 +73,8 @@ public class FSMToggleBinding : FSMDataBindingBase {
 
         if (mode == Mode.Event)
         {
+            if (methodInfo == null)
+                return;
             if(parentListBoxItem != null && userListBoxItemParameter)
                 methodInfo.Invoke(currentSource, new object[]{ value, parentListBoxItem.dataSource });
             else

@@ -35,7 +35,7 @@ public class FSMTraverse : PSMonoBehaviour
 
     public IEnumerator CheckWaitingTraverse(FSMContainerState aboutToLock, CheckWaitingInfo checkInfo)
     {
-        foreach (var traverse in traverseQueue)
+        foreach (var traverse in traverseQueue.ToArray())
         {
             if (traverse.inProgress)
                 continue;

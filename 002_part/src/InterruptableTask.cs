@@ -51,8 +51,7 @@ public class InterruptableTask : EnumeratorTask {
 					}
 					try {
 						if (!innerEnumerator.MoveNext()) {
-							Finish();
-							yield break;
+							break;
 						}
 					} catch (InterruptedException) {
 						Finish();

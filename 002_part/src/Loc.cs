@@ -122,7 +122,8 @@ public sealed class Loc : PSMonoBehaviour
 
     public static string GetTranslation(string msgId)
 	{
-        var item = instance.catalogs[instance._currentLanguage].FindItem(msgId, null);
+        Catalog catalog;
+        var item = instance.catalogs.TryGetValue(instance._currentLanguage, out catalog) ? catalog.FindItem(msgId, null) : null;
         if(item == null)
 		{
             Debug.LogError("No translation for: " + msgId);

@@ -54,6 +54,7 @@ public class MemberReflectionBindingStep : BindingStep
 
 	public override void OnInputChanged(object oldInput, object newInput)
 	{
+		memberInfo = null;
 		if (oldInput is INotifyPropertyChanged)
 		{
 			((INotifyPropertyChanged)oldInput).PropertyChanged -= Source_PropertyChanged;
@@ -76,7 +77,7 @@ public class MemberReflectionBindingStep : BindingStep
 
 	void Source_PropertyChanged(object sender, PropertyChangedEventArgs e)
 	{
-		if (e.PropertyName.Equals(memberName))
+		if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName.Equals(memberName))
 		{
 			binding.OnBindingStepChanged(this);
 		}

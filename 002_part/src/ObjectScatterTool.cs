@@ -61,7 +61,7 @@ public class ObjectScatterTool : PSMonoBehaviour {
                 gameObject.transform.localPosition = Vector3.zero;
                 gameObject.transform.localRotation = Quaternion.identity;
                 gameObject.transform.localScale = Vector3.one * UnityEngine.Random.Range(1f - randomScale, 1f + randomScale);
-                rb.velocity = GetRandomInsideCone(angle) * transform.rotation * Vector3.up * velocity;
+                rb.velocity = transform.rotation * GetRandomInsideCone(angle) * Vector3.up * velocity;
                 i++;
             }
         }
@@ -76,9 +76,9 @@ public class ObjectScatterTool : PSMonoBehaviour {
 
                 gameObject.transform.parent = transform;
                 gameObject.transform.localPosition = new Vector3(
-                     1f * UnityEngine.Random.Range(1f - randomScatterXZ, 1f + randomScatterXZ),
+                     1f * UnityEngine.Random.Range(-randomScatterXZ, randomScatterXZ),
                      0,
-                     1f * UnityEngine.Random.Range(1f - randomScatterXZ, 1f + randomScatterXZ));
+                     1f * UnityEngine.Random.Range(-randomScatterXZ, randomScatterXZ));
                 var euler = gameObject.transform.localEulerAngles;
                 euler.y = UnityEngine.Random.Range(0f, 360f);
                 gameObject.transform.localEulerAngles = euler;
@@ -100,7 +100,8 @@ public class ObjectScatterTool : PSMonoBehaviour {
         yield return new WaitForSeconds(turnOnCollisionsAfterSeconds);
 
         foreach(var obj in objs) {
-            obj.Key.layer = obj.Value;
+            if (obj.Key != null)
+                obj.Key.layer = obj.Value;
         }
     }
 

@@ -69,8 +69,8 @@ public class PSLocImageBinding : PSLocUIBinding
 
    public override void OnLangugageCHanged()
 	{
-        var langInfo = languageDict[Loc.instance.currentLanguage];
-        if(langInfo.replacementSprite == null)
+        LocInfo langInfo;
+        if(!languageDict.TryGetValue(Loc.instance.currentLanguage, out langInfo) || langInfo.replacementSprite == null)
 		{
             image.sprite = originalSprite;
 		}

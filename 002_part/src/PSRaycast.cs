@@ -5,7 +5,7 @@ public static class PSRaycast
     public static int GetMaterialIndexFromHit(RaycastHit hit)
     {
         var mesh = GetMesh(hit.collider.gameObject);
-        if (mesh)
+        if (mesh && hit.triangleIndex >= 0)
         {
             // Extract local space vertices of the triangle we hit
             int[] hitTris = { mesh.triangles[hit.triangleIndex * 3], mesh.triangles[hit.triangleIndex * 3 + 1], mesh.triangles[hit.triangleIndex * 3 + 2] };
@@ -28,7 +28,7 @@ public static class PSRaycast
     public static Material GetMaterialFromHit(RaycastHit hit)
     {
         var mesh = GetMesh(hit.collider.gameObject);
-        if (mesh)
+        if (mesh && hit.triangleIndex >= 0)
         {
             // Extract local space vertices of the triangle we hit
             int[] hitTris = { mesh.triangles[hit.triangleIndex * 3], mesh.triangles[hit.triangleIndex * 3 + 1], mesh.triangles[hit.triangleIndex * 3 + 2] };

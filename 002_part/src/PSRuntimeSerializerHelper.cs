@@ -33,7 +33,7 @@ public static class PSRuntimeSerializerHelper {
 		if (transform.parent == null) throw new Exception("Object is not relative to current root");
 		if (transform.parent == currentRoot) return string.Empty;
 		var path = GetGameObjectPath(transform.parent);
-		if (!path.StartsWith(currentRootPath)) throw new Exception("Object is not relative to current root");
+		if (!path.StartsWith(currentRootPath + "/")) throw new Exception("Object is not relative to current root");
 		return path.Substring(currentRootPath.Length+1);
 	}
 

@@ -131,10 +131,14 @@ public class Server : PSMonoBehaviour
 			fsConfig.Serialize64BitIntegerAsString = true;
 			fsConfig.CustomDateTimeFormatString = "yyyy-MM-dd HH:mm:ss";
 			fsConfig.SerializeEnumsAsInteger = true;
-			string requestJson = fsSerializerHelper.Serialize(data.request);
-			fsConfig.Serialize64BitIntegerAsString = false;
-			fsConfig.CustomDateTimeFormatString = null;
-			fsConfig.SerializeEnumsAsInteger = false;
+			string requestJson;
+			try {
+				requestJson = fsSerializerHelper.Serialize(data.request);
+			} finally {
+				fsConfig.Serialize64BitIntegerAsString = false;
+				fsConfig.CustomDateTimeFormatString = null;
+				fsConfig.SerializeEnumsAsInteger = false;
+			}
 	    	Log("www");
 			WWW www = new WWW(data.url, PSEncoding.utf8WithoutBom.GetBytes(requestJson));
 			cancelInitiated = false;
@@ -160,7 +164,7 @@ public class Server : PSMonoBehaviour
 	 
 			// Process
 			data.response = null;
-			if (string.IsNullOrEmpty(www.error) && !cancelInitiated) {
+			if (!cancelInitiated && string.IsNullOrEmpty(www.error)) {
 				Log("deserializing");
 				try {
 					string resString = PSEncoding.utf8WithoutBom.GetString(www.bytes);
@@ -177,9 +181,10 @@ public class Server : PSMonoBehaviour
 				}
 
 				if (postCheck != null) postCheck(data.request);
-			} else {
+			} else if (!cancelInitiated) {
 				Debug.LogWarning("WWW error " + www.error + " in " + data.url);
 			}
+			www.Dispose();
  			Log("all done");
 		}
 

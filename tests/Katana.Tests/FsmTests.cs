@@ -237,12 +237,27 @@ public class FsmTests
 	}
 
 	[Fact]
-	public void ToggleInEventModeCallsItsMethod()
+	public void ToggleInEventModeCallsItsMethodAndEventBindingsWithoutOneDoNothing()
 	{
 		var binding = Bind<FSMToggleBinding>(page.gameObject, "OnFSM_Toggle_Sound");
 		binding.mode = FSMToggleBinding.Mode.Event;
 		binding.methodName = "OnFSM_Toggle_Sound";
-		Start();
+		var unnamed = Bind<FSMToggleBinding>(page.gameObject, "unnamed");
+		unnamed.mode = FSMToggleBinding.Mode.Event;
+		Bind<FSMButtonBinding>(page.gameObject, "missing").methodName = "OnFSM_Button_Missing";
+		var log = new System.IO.StringWriter();
+		var before = Debug.log;
+		Debug.log = log;
+		try
+		{
+			Start();
+			unnamed.GetComponent<Toggle>().isOn = true;
+		}
+		finally
+		{
+			Debug.log = before;
+		}
+		Assert.DoesNotContain("Exception", log.ToString());
 		binding.GetComponent<Toggle>().isOn = true;
 		Assert.Equal(true, page.sound);
 	}

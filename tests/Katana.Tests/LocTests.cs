@@ -21,11 +21,17 @@ public class LocTests
 		var text = new GameObject("start").AddComponent<Text>();
 		text.fontSize = 20;
 		text.gameObject.AddComponent<PSLocTextBinding>().msgId = "menu.start";
+		var image = new GameObject("flag").AddComponent<Image>();
+		var original = image.sprite = new Sprite();
+		image.gameObject.AddComponent<PSLocImageBinding>().languages = new List<PSLocImageBinding.LocInfo> { new PSLocImageBinding.LocInfo { name = "en", replacementSprite = new Sprite() } };
 		PlayerLoop.Frame();
 		Assert.Equal("Start", text.text);
+		Assert.NotSame(original, image.sprite);
 
 		loc.currentLanguage = "de";
 		Assert.Equal("Los geht's", text.text);
 		Assert.Equal(10, text.fontSize);
+		// an image with no entry for the language shows its own sprite
+		Assert.Same(original, image.sprite);
 	}
 }

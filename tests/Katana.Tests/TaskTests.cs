@@ -49,6 +49,18 @@ public class TaskTests
 		Assert.True(finallyRan);
 		Assert.True(task.finished);
 		Assert.Equal(4, log.Count);
+
+		// a nested routine that ends hands back to the task's own routine
+		log.Clear();
+		queue.QueueTask(new InterruptableTask(Nested(), null) { parent = queue });
+		PlayerLoop.Frames(5);
+		Assert.Equal(new[] { "n0", "after" }, log);
+	}
+
+	IEnumerator Nested()
+	{
+		yield return Steps("n", 1);
+		log.Add("after");
 	}
 
 	[Fact]

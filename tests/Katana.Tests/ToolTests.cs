@@ -84,12 +84,22 @@ public class ToolTests
 		tool.prefabs = new List<GameObject> { prefab };
 		tool.quantity = 5;
 
+		// a tool turned on its side throws its copies in a cone around its own up
+		tool.transform.rotation = Quaternion.Euler(0, 0, 90);
+		tool.angle = 10;
+
 		typeof(ObjectScatterTool).GetMethod("Spawn", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tool, null);
 		var copies = tool.transform.Cast<Transform>().ToArray();
 		Assert.Equal(5, copies.Length);
 		Assert.All(copies, c => Assert.Equal(27, c.gameObject.layer));
+		Assert.All(copies, c => Assert.InRange(Vector3.Angle(tool.transform.up, c.GetComponent<Rigidbody>().velocity), 0f, 10.5f));
 		PlayerLoop.Frames(61);
 		Assert.All(copies, c => Assert.Equal(8, c.gameObject.layer));
+
+		// scattered copies lie around the tool
+		tool.spawnMode = ObjectScatterTool.SpawnMode.Scatter;
+		typeof(ObjectScatterTool).GetMethod("Spawn", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tool, null);
+		Assert.All(tool.transform.Cast<Transform>().Skip(5), c => Assert.InRange(c.localPosition.x, -0.2f, 0.2f));
 	}
 
 	[Fact]
@@ -128,5 +138,11 @@ public class ToolTests
 
 		Assert.Equal(1, PSRaycast.GetMaterialIndexFromHit((RaycastHit)hit));
 		Assert.StartsWith("stone", PSRaycast.GetMaterialFromHit((RaycastHit)hit).name);
+
+		// a hit on the box collider itself has no triangle
+		RaycastHit boxHit;
+		Assert.True(Physics.Raycast(new Ray(new Vector3(0, 5, 0), Vector3.down), out boxHit));
+		Assert.Equal(-1, PSRaycast.GetMaterialIndexFromHit(boxHit));
+		Assert.Null(PSRaycast.GetMaterialFromHit(boxHit));
 	}
 }
