@@ -85,8 +85,8 @@ public class TimeLineSequence : TimeLineEventBase {
 			timeLineEventBase.sequence = this;
 			timeLineEventBase.beginTime = beginTime + sequenceTime;
 			timeLineEventBase.Iterate( timeLine, state );
-			if(timeLineEventBase.beginTime - beginTime + timeLineEventBase.preservedLength > maxLength) {
-				maxLength = timeLineEventBase.beginTime - beginTime + timeLineEventBase.preservedLength;
+			if(sequenceTime + timeLineEventBase.preservedLength > maxLength) {
+				maxLength = sequenceTime + timeLineEventBase.preservedLength;
 			}
 			sequenceTime += timeLineEventBase.length;
 		}
