@@ -5,12 +5,12 @@ public static class DateTimeExtensions
 	public static string ToString(this TimeSpan timeSpan, string format)
 	{
 		var ticks = timeSpan.Ticks;
-		var dateText = string.Empty;
+		var sign = string.Empty;
 		if (ticks < 0)
 		{
-			dateText = "-";
+			sign = "-";
 			ticks = -ticks;
 		}
-		return dateText + new DateTime(ticks).ToString(format);
+		return sign + new DateTime(ticks).ToString(format);
 	}
 }

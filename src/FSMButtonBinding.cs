@@ -11,7 +11,7 @@ public class FSMButtonBinding : FSMDataBindingBase
 
 	private MethodInfo methodInfo;
 
-	private bool userListBoxItemParameter;
+	private bool useListBoxItemParameter;
 
 	private void Start()
 	{
@@ -21,7 +21,7 @@ public class FSMButtonBinding : FSMDataBindingBase
 
 		InitMethodInfo();
 
-		userListBoxItemParameter = methodInfo != null && methodInfo.GetParameters().Length == 1;
+		useListBoxItemParameter = methodInfo != null && methodInfo.GetParameters().Length == 1;
 	}
 
 	private void InitMethodInfo()
@@ -37,7 +37,7 @@ public class FSMButtonBinding : FSMDataBindingBase
 	{
 		if (methodInfo != null)
 		{
-			if (parentListBoxItem != null && userListBoxItemParameter)
+			if (parentListBoxItem != null && useListBoxItemParameter)
 				methodInfo.Invoke(currentSource, new[] { parentListBoxItem.dataSource });
 			else
 				methodInfo.Invoke(currentSource, null);

@@ -45,8 +45,8 @@ public class FSMListBoxBinding : FSMDataBindingBase {
 
                 if (item is INotifyPropertyChanged)
                 {
-                    var item2 = listBox.CreateTemplateChild();
-                    item2.GetComponent<ListBoxItem>().dataSource = (INotifyPropertyChanged)item;
+                    var child = listBox.CreateTemplateChild();
+                    child.GetComponent<ListBoxItem>().dataSource = (INotifyPropertyChanged)item;
                     i++;
                 }
                 else

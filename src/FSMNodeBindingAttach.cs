@@ -9,13 +9,13 @@ public abstract class FSMNodeBindingAttach : FSMNodeBinding
 		if (!success && sourceFSM == fsm)
 		{
 			// Find first parent with available source
-			var parentBinding = transform.GetComponentsInParent<FSMNodeBinding>(true);
-			foreach (var bin in parentBinding)
+			var parentBindings = transform.GetComponentsInParent<FSMNodeBinding>(true);
+			foreach (var binding in parentBindings)
 			{
-				if (bin.source == null)
+				if (binding.source == null)
 					continue;
 
-				bin.attachedBindings.Add(this);
+				binding.attachedBindings.Add(this);
 				break;
 			}
 		}

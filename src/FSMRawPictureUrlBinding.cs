@@ -71,8 +71,7 @@ public class FSMRawPictureUrlBinding : FSMDataBindingBase {
             yield break;
         }
         
-        Texture2D tex = www.textureNonReadable;
-        spriteHolder.sprite = (Texture)tex;
+        spriteHolder.sprite = www.textureNonReadable;
         www.Dispose();
     }
 }

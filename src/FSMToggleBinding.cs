@@ -19,7 +19,7 @@ public class FSMToggleBinding : FSMDataBindingBase {
     [HideInInspector]
     public string methodName;
     MethodInfo methodInfo;
-    bool userListBoxItemParameter;
+    bool useListBoxItemParameter;
 
     bool initialized = false;
 
@@ -38,7 +38,7 @@ public class FSMToggleBinding : FSMDataBindingBase {
         if (mode == Mode.Event)
             InitMethodInfo();
         if (mode == Mode.Event)
-            userListBoxItemParameter = methodInfo != null && methodInfo.GetParameters().Length == 2;
+            useListBoxItemParameter = methodInfo != null && methodInfo.GetParameters().Length == 2;
 
         initialized = true;
     }
@@ -75,7 +75,7 @@ public class FSMToggleBinding : FSMDataBindingBase {
         {
             if (methodInfo == null)
                 return;
-            if(parentListBoxItem != null && userListBoxItemParameter)
+            if(parentListBoxItem != null && useListBoxItemParameter)
                 methodInfo.Invoke(currentSource, new object[]{ value, parentListBoxItem.dataSource });
             else
                 methodInfo.Invoke(currentSource, new object[] { value });

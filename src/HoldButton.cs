@@ -7,8 +7,8 @@ using UnityEngine.Serialization;
 //Works like a normal button, but calls 2 methods: OnDown and OnUp.
 public class HoldButton : Selectable
 {
-	bool isPointerInside2 {get; set;}
-	bool isPointerDown2 {get; set;}
+	bool isPointerInside {get; set;}
+	bool isPointerDown {get; set;}
 
 	[SerializeField]
 	private UnityEvent m_OnDown = new UnityEvent();
@@ -22,9 +22,9 @@ public class HoldButton : Selectable
 	{
 		base.OnPointerDown (eventData);
 
-		if (eventData.button != PointerEventData.InputButton.Left || isPointerDown2 || !isPointerInside2)
+		if (eventData.button != PointerEventData.InputButton.Left || isPointerDown || !isPointerInside)
 			return;
-		isPointerDown2 = true;
+		isPointerDown = true;
 		m_OnDown.Invoke();
 	}
 
@@ -34,10 +34,10 @@ public class HoldButton : Selectable
 
 		if (eventData.button != PointerEventData.InputButton.Left)
 			return;
-		else if (!isPointerDown2)
+		else if (!isPointerDown)
 			return;
 
-		isPointerDown2 = false;
+		isPointerDown = false;
 		m_OnUp.Invoke();
 	}
 
@@ -45,12 +45,12 @@ public class HoldButton : Selectable
 	public override void OnPointerEnter(PointerEventData eventData)
 	{
 		base.OnPointerEnter (eventData);
-		isPointerInside2 = true;
+		isPointerInside = true;
 	}
 	
 	public override void OnPointerExit(PointerEventData eventData)
 	{
 		base.OnPointerExit (eventData);
-		isPointerInside2 = false;
+		isPointerInside = false;
 	}
 }

@@ -10,19 +10,19 @@ public class ListBox : PSMonoBehaviour {
 
 	public Transform CreateTemplateChild()
 	{
-		return AddChild(Instantiate(template) as Transform);
+		return AddChild(Instantiate(template));
 	}
 
 	public Transform AddChild(Transform newChild)
 	{
 		newChild.transform.SetParent(scrollable, true); 
-		newChild.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+		newChild.transform.localScale = Vector3.one;
 		newChild.gameObject.SetActive(true);
 		return newChild;
 	}
 
 	public Transform CreateTrailer() {
-		return AddChild(Instantiate(trailer) as Transform);
+		return AddChild(Instantiate(trailer));
 	}
 
 	public void ClearChildren()

@@ -30,17 +30,17 @@ public class ListBoxItemBindingStep : BindingStep
 
 	public static Type GetListBoxDataContextType(ListBoxItem listBoxItem)
 	{
-		var listBox = listBoxItem.transform.parent.parent.GetComponent<FSMListBoxBinding>();
-		if(listBox == null)
+		var listBoxBinding = listBoxItem.transform.parent.parent.GetComponent<FSMListBoxBinding>();
+		if(listBoxBinding == null)
 		{
 			Debug.LogError("The parent of the parent of a ListBoxItem must be a ListBox with ListBoxBinding!");
 			return null;
 		}
 
-		listBox.InitBinding();
+		listBoxBinding.InitBinding();
 
 		// Try getting binding type
-		var bind = listBox.GetBindingSourceOrType();
+		var bind = listBoxBinding.GetBindingSourceOrType();
 		if (bind == null)
 		{
 			Debug.LogError("There was a problem in the binding of the parent list box!");
@@ -56,15 +56,15 @@ public class ListBoxItemBindingStep : BindingStep
 		if (type == null)
 			return null;
 		
-		var interfaces = type.GetGenericArguments();
+		var genericArguments = type.GetGenericArguments();
 
-		if(interfaces.Length != 1)
+		if(genericArguments.Length != 1)
 		{
 			Debug.LogError("The parent ListBoxBinding is not bound to a list");
 			return null;
 		}
 
-		return interfaces[0];
+		return genericArguments[0];
 	}
 
 	public override void OnInputChanged(object oldInput, object newInput)

@@ -12,7 +12,7 @@ public sealed class Loc : PSMonoBehaviour
 
     Dictionary<string, Catalog> catalogs = new Dictionary<string, Catalog>();
 
-    public delegate string PostTranslateDelegate(string tranlation, string msgId, string language);
+    public delegate string PostTranslateDelegate(string translation, string msgId, string language);
     public static PostTranslateDelegate postTranslate;
 
 
@@ -49,7 +49,7 @@ public sealed class Loc : PSMonoBehaviour
 	{
         foreach (var binding in uiBindings)
         {           
-            binding.OnLangugageCHanged();
+            binding.OnLanguageChanged();
         }
     }
 	

@@ -51,16 +51,16 @@ public class ObjectScatterTool : PSMonoBehaviour {
             while (i < quantity) {
                 GameObject prefab = prefabs[UnityEngine.Random.Range(0, prefabs.Count)];
 
-                var gameObject = (GameObject)GameObject.Instantiate(prefab);
-                objs.Add(gameObject, prefab.layer);
-                gameObject.layer = 27; //UIInvisible
+                var spawned = GameObject.Instantiate(prefab);
+                objs.Add(spawned, prefab.layer);
+                spawned.layer = 27; //UIInvisible
 
-                var rb = gameObject.GetComponent<Rigidbody>();
+                var rb = spawned.GetComponent<Rigidbody>();
 
-                gameObject.transform.parent = transform;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localRotation = Quaternion.identity;
-                gameObject.transform.localScale = Vector3.one * UnityEngine.Random.Range(1f - randomScale, 1f + randomScale);
+                spawned.transform.parent = transform;
+                spawned.transform.localPosition = Vector3.zero;
+                spawned.transform.localRotation = Quaternion.identity;
+                spawned.transform.localScale = Vector3.one * UnityEngine.Random.Range(1f - randomScale, 1f + randomScale);
                 rb.velocity = transform.rotation * GetRandomInsideCone(angle) * Vector3.up * velocity;
                 i++;
             }
@@ -70,19 +70,19 @@ public class ObjectScatterTool : PSMonoBehaviour {
             for (int i = 0; i < quantity; i++) {
                 GameObject prefab = prefabs[UnityEngine.Random.Range(0, prefabs.Count)];
 
-                var gameObject = (GameObject)GameObject.Instantiate(prefab);
-                objs.Add(gameObject, prefab.layer);
-                gameObject.layer = 27; //UIInvisible
+                var spawned = GameObject.Instantiate(prefab);
+                objs.Add(spawned, prefab.layer);
+                spawned.layer = 27; //UIInvisible
 
-                gameObject.transform.parent = transform;
-                gameObject.transform.localPosition = new Vector3(
+                spawned.transform.parent = transform;
+                spawned.transform.localPosition = new Vector3(
                      1f * UnityEngine.Random.Range(-randomScatterXZ, randomScatterXZ),
                      0,
                      1f * UnityEngine.Random.Range(-randomScatterXZ, randomScatterXZ));
-                var euler = gameObject.transform.localEulerAngles;
+                var euler = spawned.transform.localEulerAngles;
                 euler.y = UnityEngine.Random.Range(0f, 360f);
-                gameObject.transform.localEulerAngles = euler;
-                gameObject.transform.localScale = new Vector3(initScale, initScale, initScale) * UnityEngine.Random.Range(1f - randomScale, 1f + randomScale);
+                spawned.transform.localEulerAngles = euler;
+                spawned.transform.localScale = new Vector3(initScale, initScale, initScale) * UnityEngine.Random.Range(1f - randomScale, 1f + randomScale);
            }
         }
 

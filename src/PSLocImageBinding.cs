@@ -67,7 +67,7 @@ public class PSLocImageBinding : PSLocUIBinding
         base.Start();
 	}
 
-   public override void OnLangugageCHanged()
+   public override void OnLanguageChanged()
 	{
         LocInfo langInfo;
         if(!languageDict.TryGetValue(Loc.instance.currentLanguage, out langInfo) || langInfo.replacementSprite == null)

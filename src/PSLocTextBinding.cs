@@ -22,9 +22,9 @@ public class PSLocTextBinding : PSLocUIBinding
         originalFontSize = text.fontSize;
     }
 
-    public override void OnLangugageCHanged()
+    public override void OnLanguageChanged()
 	{
-        if (text == null) //Maybe there is a better technique for the problem that Awake is called after OnLangugageCHanged (which appears to be a bug in the console?)
+        if (text == null) //Maybe there is a better technique for the problem that Awake is called after OnLanguageChanged (which appears to be a bug in the console?)
             Awake();
 
         text.text = Loc.GetTranslation(msgId);
@@ -43,6 +43,6 @@ public class PSLocTextBinding : PSLocUIBinding
     public void SetMsgId(string msgId)
 	{
         this.msgId = msgId;
-        OnLangugageCHanged();
+        OnLanguageChanged();
 	}
 }

@@ -5,11 +5,11 @@ public abstract class PSLocUIBinding : PSMonoBehaviour {
         
     protected virtual void Start () {       
         Loc.instance.InitializeUIBinding(this);
-        OnLangugageCHanged();
+        OnLanguageChanged();
     }
 
 
-    public abstract void OnLangugageCHanged();
+    public abstract void OnLanguageChanged();
 
     void OnDestroy()
 	{

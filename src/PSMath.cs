@@ -20,18 +20,18 @@ public static class PSMath
 	}
 
 	public static Vector3 ProjectPointLine(Vector3 point, Vector3 lineStart, Vector3 lineEnd, out float parameter) {
-		var lhs = point - lineStart;
-		var lhs2 = lineEnd - lineStart;
-		var distanceValue = lhs2.magnitude;
-		var lhs3 = lhs2;
-		if (distanceValue > 1e-06f) {
-			lhs3 /= distanceValue;
+		var toPoint = point - lineStart;
+		var line = lineEnd - lineStart;
+		var lineLength = line.magnitude;
+		var direction = line;
+		if (lineLength > 1e-06f) {
+			direction /= lineLength;
 		}
 
-		var num = Vector3.Dot(lhs3, lhs);
-		num = Mathf.Clamp(num, 0f, distanceValue);
-		parameter = num/distanceValue;
-		return lineStart + lhs3 * num;
+		var distanceAlongLine = Vector3.Dot(direction, toPoint);
+		distanceAlongLine = Mathf.Clamp(distanceAlongLine, 0f, lineLength);
+		parameter = distanceAlongLine/lineLength;
+		return lineStart + direction * distanceAlongLine;
 	}
 	public static Vector3 ProjectPointLine(Vector3 point, Vector3 lineStart, Vector3 lineEnd) {
 		float parameterValue;
@@ -78,7 +78,7 @@ public static class PSMath
 	internal static void SetDiscSectionPoints(Vector3[] dest, int count, Vector3 center, Vector3 normal, Vector3 from, float angle, float radius)
 	{
 		from.Normalize();
-		var rotation = Quaternion.AngleAxis(angle / ((float)count - 1f), normal);
+		var rotation = Quaternion.AngleAxis(angle / (count - 1f), normal);
 		var point = from * radius;
 		for (int i = 0; i < count; i++)
 		{
@@ -129,8 +129,8 @@ public static class PSMath
 		}
 
 		lastPolyPointIndex = closestPointIndex;
-		var direction = vertices[closestPointIndex];
+		var start = vertices[closestPointIndex];
 		var end = vertices[closestPointIndex+1];
-		return Vector3.Lerp(direction, end, parameter);
+		return Vector3.Lerp(start, end, parameter);
 	}
 }

@@ -17,7 +17,7 @@ public class PSMonoBehaviourConverter : fsConverter {
 		Component component;
 		GameObject prefab;
 		if (PSRuntimeSerializerHelper.prefabs.TryGetValue(storageType, out prefab)) {
-			var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			var go = UnityEngine.Object.Instantiate(prefab);
 			go.SetActive(false);
 			component = go.GetComponent(storageType);
 		} else {
@@ -135,20 +135,20 @@ public class PSMonoBehaviourConverter : fsConverter {
 		if (attr.mode != PSSerializationMode.Singleton) {
 			var mb = (MonoBehaviour)instance;
 			mbt = mb.transform;
-			object goName = string.Empty;
-			if (DeserializeMember(ref result, ref data, "go_name", typeof(string), ref goName)) mbt.gameObject.name = (string)goName;
+			object value = string.Empty;
+			if (DeserializeMember(ref result, ref data, "go_name", typeof(string), ref value)) mbt.gameObject.name = (string)value;
 
-			goName = string.Empty;
-			if (DeserializeMember(ref result, ref data, "go_path", typeof(string), ref goName)) mbt.parent = PSRuntimeSerializerHelper.GetRelativeTransform((string)goName);
+			value = string.Empty;
+			if (DeserializeMember(ref result, ref data, "go_path", typeof(string), ref value)) mbt.parent = PSRuntimeSerializerHelper.GetRelativeTransform((string)value);
 			
-			goName = Vector3.zero;
-			if (DeserializeMember(ref result, ref data, "transform_position", typeof(Vector3), ref goName)) mbt.position = (Vector3)goName;
+			value = Vector3.zero;
+			if (DeserializeMember(ref result, ref data, "transform_position", typeof(Vector3), ref value)) mbt.position = (Vector3)value;
 			
-			goName = Quaternion.identity;
-			if (DeserializeMember(ref result, ref data, "transform_rotation", typeof(Quaternion), ref goName)) mbt.rotation = (Quaternion)goName;
+			value = Quaternion.identity;
+			if (DeserializeMember(ref result, ref data, "transform_rotation", typeof(Quaternion), ref value)) mbt.rotation = (Quaternion)value;
 
-			goName = Vector3.one;
-			if (DeserializeMember(ref result, ref data, "transform_scale", typeof(Vector3), ref goName)) mbt.localScale = (Vector3)goName;
+			value = Vector3.one;
+			if (DeserializeMember(ref result, ref data, "transform_scale", typeof(Vector3), ref value)) mbt.localScale = (Vector3)value;
 		}
 
 		// then handle the rest
