@@ -479,7 +479,7 @@ public class CameraControl : PSMonoBehaviour
                 if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
                     multiplier = 4;
 
-                SetZoom(zoom * (1 + Input.mouseScrollDelta.y * 0.1f * multiplier), (Vector2)Input.mousePosition);
+                SetZoom(zoom * (1 + Input.mouseScrollDelta.y * 0.1f * multiplier), Input.mousePosition);
                 foreach (var path in StrategyManager.instance.GetAllPaths(false))
                     path.isPathRenderDirty = true;
             }
@@ -536,7 +536,7 @@ public class CameraControl : PSMonoBehaviour
 
         if (setOrtho != orthoOn || setTopDown != topDownOn)
         {
-            bool isWasOrtho = orthoOn;
+            bool wasOrtho = orthoOn;
             bool wasTopDown = topDownOn;
             orthoOn = setOrtho;
             topDownOn = setTopDown;
@@ -552,7 +552,7 @@ public class CameraControl : PSMonoBehaviour
 
             if (orthoOn)
             {
-                if (!isWasOrtho)
+                if (!wasOrtho)
                 {
                     RecalculateOrtho();
                     editCamera.orthographic = true;
@@ -572,7 +572,7 @@ public class CameraControl : PSMonoBehaviour
                     perspectiveY = 90;
                 }
 
-                if (isWasOrtho)
+                if (wasOrtho)
                 {
                     editCamera.orthographic = false;
                     float size = baseOrthoSize / zoom * 0.5f;

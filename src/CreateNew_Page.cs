@@ -59,10 +59,10 @@ public class CreateNew_Page : FSMPage<KatanaBuilderFSM>
     private void UpdateMaps()
     {
         mapListDropdown.options.Clear();
-        var enumNames = Enum.GetValues(typeof(MapList));
-        foreach (var name in enumNames)
+        var maps = Enum.GetValues(typeof(MapList));
+        foreach (var map in maps)
         {
-            mapListDropdown.options.Add(new Dropdown.OptionData(name.ToString()));
+            mapListDropdown.options.Add(new Dropdown.OptionData(map.ToString()));
         }
     }
 

@@ -187,16 +187,12 @@ public class DialogPlayer_Page : FSMPage<KatanaBuilderFSM>, FSMDropdownBinding.I
 		// Itentionally wait one frame for the layout system to build up all inputs.
 		yield return null;
 		
-		WeaponLayout layout;
-
 		if(currentPlayer == null) {
 			yield break;
 		}
 		
-		layout = currentPlayer.layout;
-
 		// Update total price per player (on player page).
-		totalCostText.text = layout.priceFormated;
+		totalCostText.text = currentPlayer.layout.priceFormated;
 	}
 	
 	// FSM Events ---------------------------------------------------------------------------------

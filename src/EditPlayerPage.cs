@@ -94,8 +94,7 @@ public class EditPlayerPage : FSMPage<KatanaBuilderFSM>, FSMDropdownBinding.IFil
 		yield return null;
 		if (currentPlayer == null)
 			yield break;
-		var layout = currentPlayer.layout;
-		totalCost.text = layout.priceFormated;
+		totalCost.text = currentPlayer.layout.priceFormated;
 	}
 
 	#region FSM Events

@@ -78,13 +78,13 @@ public class EditorInput : PSMonoBehaviour
             {              
                 if (hit.transform.gameObject.layer == Layers.Callout.layerId)
                 {
-                    var col = hit.transform.GetComponent<Callout>();
+                    var callout = hit.transform.GetComponent<Callout>();
 
-                    lastHoverPosition = col.transform.position;
+                    lastHoverPosition = callout.transform.position;
                     waypointHover.position = lastHoverPosition;
                     waypointHover.gameObject.SetActive(true);
 
-                    lastHover = col;
+                    lastHover = callout;
                 } else if (hit.transform.gameObject.layer == Layers.Waypoint.layerId)
                 {
                     var wp = hit.transform.GetComponent<Waypoint>();
@@ -97,11 +97,11 @@ public class EditorInput : PSMonoBehaviour
                 }
                 else if (hit.transform.gameObject.layer == Layers.WaypointIcon.layerId)
                 {
-                    var wp = hit.transform.GetComponent<SpriteRenderer>();
-                    lastHoverPosition = wp.transform.position;
+                    var icon = hit.transform.GetComponent<SpriteRenderer>();
+                    lastHoverPosition = icon.transform.position;
                     waypointHover.position = lastHoverPosition;
                     waypointHover.gameObject.SetActive(true);
-                    lastHover = wp;
+                    lastHover = icon;
                 } else
                 {
                     // its a map hit
@@ -217,8 +217,7 @@ public class EditorInput : PSMonoBehaviour
                 } else if (EditorWaypointInput.isInSpecialMode == false)
                 {
                     //only select the path if we are not in any special mode
-                    var path = (Path)lastHover;                    
-                    StrategyManager.instance.selectedPath = (Path)path;   
+                    StrategyManager.instance.selectedPath = (Path)lastHover;
                 }
             } 
         }

@@ -130,7 +130,7 @@ public class EditorWaypointInput : PSMonoBehaviour
 		if (StrategyManager.instance.selectedPath != null && StrategyManager.instance.selectedWaypoint != null)
 		{
 			var w = StrategyManager.instance.selectedWaypoint;
-			var side = w.side == 0 ? PlayerSide.Ally : PlayerSide.Opponent;
+			var side = w.side == PlayerSide.CounterTerrorist ? PlayerSide.Ally : PlayerSide.Opponent;
 			var playerIndex = StrategyManager.instance.GetPaths(side).IndexOf(path);
 			if (playerIndex == -1)
 				return;
@@ -176,11 +176,11 @@ public class EditorWaypointInput : PSMonoBehaviour
 		if (StrategyManager.instance.selectedPath != null && StrategyManager.instance.selectedWaypoint != null)
 		{
 			var w = StrategyManager.instance.selectedWaypoint;
-			var rotateAction = new WaypointActions.SpecialMove();
-			rotateAction.length = actionParamFloat;
-			rotateAction.target = position;
-			if (!UIFloaterActionController.instance.EditInPlace(rotateAction))
-				w.AddAction(rotateAction);
+			var strafeAction = new WaypointActions.SpecialMove();
+			strafeAction.length = actionParamFloat;
+			strafeAction.target = position;
+			if (!UIFloaterActionController.instance.EditInPlace(strafeAction))
+				w.AddAction(strafeAction);
 		}
 	}
 }

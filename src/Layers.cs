@@ -47,7 +47,7 @@ public sealed class Areas
 		int mask = 0;
 		for (int i = 0; i <= to; ++i)
 		{
-			mask |= 1 << ((3 + i) & 31);
+			mask |= 1 << (3 + i);
 		}
 		return mask;
 	}

@@ -74,7 +74,7 @@ public class MapManager : PSMonoBehaviour
             yield break;
         }
         Transform mapModel = mapObj.transform.FindChild("Model");
-        Transform mapModelTop = Instantiate(mapModel) as Transform;
+        Transform mapModelTop = Instantiate(mapModel);
         mapModelTop.SetParent(mapObj.transform, true);
         mapModelTop.gameObject.name = "ModelTop";
         foreach (MeshRenderer renderer in mapModelTop.GetComponentsInChildren<MeshRenderer>(true))
@@ -86,7 +86,7 @@ public class MapManager : PSMonoBehaviour
                 Destroy(collider);
             }
         }
-        Transform mapModelBottom = Instantiate(mapModel) as Transform;
+        Transform mapModelBottom = Instantiate(mapModel);
         mapModelBottom.SetParent(mapObj.transform, true);
         mapModelBottom.gameObject.name = "ModelBottom";
         foreach (MeshRenderer renderer in mapModelBottom.GetComponentsInChildren<MeshRenderer>(true))

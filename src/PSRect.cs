@@ -96,33 +96,33 @@ public class PSRect : PSMonoBehaviour {
 	void MiddlePanStarted (object sender, System.EventArgs e)
 	{
 		SimplePanGesture gesture = sender as SimplePanGesture;
-		Vector3 worldPosition = Camera.main.WorldToScreenPoint(gesture.WorldTransformCenter - gesture.WorldDeltaPosition);
-		Ray ray = Camera.main.ScreenPointToRay(worldPosition);
+		Vector3 screenPosition = Camera.main.WorldToScreenPoint(gesture.WorldTransformCenter - gesture.WorldDeltaPosition);
+		Ray ray = Camera.main.ScreenPointToRay(screenPosition);
 		RaycastHit info;
-		Vector3 raycastHitSize = Vector3.zero;
+		Vector3 hitTextureCoord = Vector3.zero;
 		if(collider.Raycast(ray, out info, 1000f)) {
-			raycastHitSize.x = info.textureCoord.x;
-			raycastHitSize.z = info.textureCoord.y;
+			hitTextureCoord.x = info.textureCoord.x;
+			hitTextureCoord.z = info.textureCoord.y;
 		}
 		this.resize = false;
 		sizeFactor = Vector3.zero;
 		moveFactor = Vector3.zero;
-		if(raycastHitSize.x < threshold) {
+		if(hitTextureCoord.x < threshold) {
 			sizeFactor.x = -1f;
 			moveFactor.x = 0.5f;
 			resize = true;
 		}
-		if(raycastHitSize.x > 0.9f) {
+		if(hitTextureCoord.x > 0.9f) {
 			sizeFactor.x = 1f;
 			moveFactor.x = 0.5f;
 			resize = true;
 		}
-		if(raycastHitSize.z < threshold) {
+		if(hitTextureCoord.z < threshold) {
 			sizeFactor.z = -1f;
 			moveFactor.z = 0.5f;
 			resize = true;
 		}
-		if(raycastHitSize.z > 0.9f) {
+		if(hitTextureCoord.z > 0.9f) {
 			sizeFactor.z = 1f;
 			moveFactor.z = 0.5f;
 			resize = true;

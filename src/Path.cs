@@ -264,7 +264,7 @@ public class Path : PSMonoBehaviour, INotifyPropertyChanged
 
 	Waypoint CreateWaypoint(Vector3 position, int siblingIndex, PlayerBehaviour behaviour)
 	{
-		var waypointObject = (GameObject)Instantiate(StrategyManager.instance.waypointPrefab);
+		var waypointObject = Instantiate(StrategyManager.instance.waypointPrefab);
 		waypointObject.transform.SetParent(transform, true);
 		waypointObject.transform.SetSiblingIndex(siblingIndex);
 		waypointObject.transform.position = position;

@@ -55,12 +55,12 @@ static partial class Program
 			if (e.PropertyName != "currentPlayer" || page.currentPlayer == null)
 				return;
 			var choices = grenades();
-			var layout = page.currentPlayer.layout.grenades;
+			var playerGrenades = page.currentPlayer.layout.grenades;
 			refreshing = true;
 			for (int i = 0; i < slots.Length; i++)
 			{
 				slots[i].options = new[] { "None" }.Concat(choices.Select(g => g.displayName)).Select(n => new Dropdown.OptionData(n)).ToList();
-				slots[i].value = i < layout.Count ? choices.IndexOf(layout[i]) + 1 : 0;
+				slots[i].value = i < playerGrenades.Count ? choices.IndexOf(playerGrenades[i]) + 1 : 0;
 			}
 			refreshing = false;
 			page.OnLayoutChanged();

@@ -57,7 +57,7 @@ static partial class Program
 		// During play an entry shows its player dead, with the bomb or the hostage, and his grenades.
 		foreach (var flag in new[] { "isDead", "hasBomb", "hasHostage" })
 			Bound<SetActiveBinding>(roster.template.gameObject, flag, new ListBoxItemDataContext(), "dataSource", flag);
-		for (int slot = 1; slot <= 4; slot++)
+		for (int slot = 1; slot <= WeaponLayout.grenadeSlots; slot++)
 			Bound<WeaponSpriteBinding>(roster.template.gameObject, "grenade" + slot, new ListBoxItemDataContext(), "dataSource", "grenade" + slot);
 		if (add != null)
 			Bound<FSMButtonBinding>(roster.trailer.gameObject, add, new ReferenceContext { targetContext = edit }).methodName = add;

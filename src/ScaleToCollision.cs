@@ -8,7 +8,7 @@ public class ScaleToCollision : MonoBehaviour {
         RaycastHit hit;
         if (Physics.Raycast(ray, out hit, 100, Layers.Map.layerMask)) {
             Vector3 delta = hit.point - (transform.position);
-            transform.localRotation = Quaternion.Euler(-1 * Mathf.Atan2(delta.y, Mathf.Sqrt((delta.x*delta.x)+(delta.z*delta.z))) * 57.29578f,0,0); 
+            transform.localRotation = Quaternion.Euler(-1 * Mathf.Atan2(delta.y, Mathf.Sqrt((delta.x*delta.x)+(delta.z*delta.z))) * Mathf.Rad2Deg,0,0); 
             transform.localScale = new Vector3(3f, delta.magnitude / transform.parent.lossyScale.x, 1);
         }
         else {

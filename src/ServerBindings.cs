@@ -128,18 +128,14 @@ public class ServerBindings : MonoBehaviour
 	
 	public static PMServer.ServerRequestData<Empty, Response<Version>> GetClientVersion()
 	{
-		PMServer.ServerRequestData<Empty, Response<Version> > request 
-			= new PMServer.ServerRequestData<Empty, Response<Version> >(
+		return new PMServer.ServerRequestData<Empty, Response<Version> >(
 				serverApiBase + "native/info");
-		return request;
 	}
 	
 	public static PMServer.ServerRequestData<Empty, Response<GetSessionResponse> > GetSession()
 	{
-		PMServer.ServerRequestData<Empty, Response<GetSessionResponse>> request 
-			= new PMServer.ServerRequestData<Empty,Response<GetSessionResponse>>(
+		return new PMServer.ServerRequestData<Empty,Response<GetSessionResponse>>(
 				serverApiBase + "users/session");
-		return request;
 	}
 	
 	public static PMServer.ServerRequestData<AuthenticateRequest, Response<UserData>> Authenticate(AuthenticateRequest request)
@@ -156,24 +152,24 @@ public class ServerBindings : MonoBehaviour
 				{ requiresSessionId = true };
 	}
 	
-	public static PMServer.ServerRequestData<Strategy, Response<Empty> > ModifyStrategy(Strategy request, int levelId)
+	public static PMServer.ServerRequestData<Strategy, Response<Empty> > ModifyStrategy(Strategy request, int strategyId)
 	{
 		return new PMServer.ServerRequestData<Strategy,Response<Empty>>(
-				serverApiBase + "strategies/" + levelId, request, HTTPMethods.Post)
+				serverApiBase + "strategies/" + strategyId, request, HTTPMethods.Post)
 				{ requiresSessionId = true };
 	}
 	
-	public static PMServer.ServerRequestData<Data, Response<Empty> > SaveStrategyData(Data request, int levelId)
+	public static PMServer.ServerRequestData<Data, Response<Empty> > SaveStrategyData(Data request, int strategyId)
 	{
 		return new PMServer.ServerRequestData<Data, Response<Empty> > (
-				serverApiBase + "strategies/" + levelId + "/data", request, HTTPMethods.Post)
+				serverApiBase + "strategies/" + strategyId + "/data", request, HTTPMethods.Post)
 				{ requiresSessionId = true };
 	}
 	
-	public static PMServer.ServerRequestData<Empty, Response<Data> > GetStrategyData(int levelId)
+	public static PMServer.ServerRequestData<Empty, Response<Data> > GetStrategyData(int strategyId)
 	{
 		return new PMServer.ServerRequestData<Empty, Response<Data> > (
-				serverApiBase + "strategies/" + levelId + "/data")
+				serverApiBase + "strategies/" + strategyId + "/data")
 				{ requiresSessionId = true };
 	}
 	

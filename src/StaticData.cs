@@ -119,15 +119,15 @@ public class StaticData : PSMonoBehaviour, IBindingContext
 	
 	public KatanaColor GetColorById(string id)
 	{
-		foreach (KatanaColor w in playerColors) {
-			if (w.identifier.Equals(id)) {
-				return w;
+		foreach (KatanaColor color in playerColors) {
+			if (color.identifier.Equals(id)) {
+				return color;
 			}
 		}
 		
-		foreach (KatanaColor w in mapColors) {
-			if (w.identifier.Equals(id)) {
-				return w;
+		foreach (KatanaColor color in mapColors) {
+			if (color.identifier.Equals(id)) {
+				return color;
 			}
 		}
 		

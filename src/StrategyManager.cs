@@ -333,7 +333,7 @@ public class StrategyManager : PSMonoBehaviour
 
     public void AddCallout(Vector3 position, string text, string link)
     {
-        GameObject calloutObject = (GameObject)UnityEngine.Object.Instantiate(calloutPrefab);
+        GameObject calloutObject = UnityEngine.Object.Instantiate(calloutPrefab);
         Callout callout = calloutObject.GetComponent<Callout>();
         calloutObject.transform.SetParent(callouts, true);
         callout.Snap(position);
@@ -345,7 +345,7 @@ public class StrategyManager : PSMonoBehaviour
 
     public void AddAnnotation(Vector3 position)
     {
-        GameObject areaObject = (GameObject)UnityEngine.Object.Instantiate(areaPrefab);
+        GameObject areaObject = UnityEngine.Object.Instantiate(areaPrefab);
         Area area = areaObject.GetComponent<Area>();
         areaObject.transform.SetParent(annotations, true);
         areaObject.transform.position = position + new Vector3(0f, 1f, 0f);
@@ -644,10 +644,9 @@ public class StrategyManager : PSMonoBehaviour
 
         yield return null;
 
-        string rawText = content;
-        Debug.Log("deserialize: " + rawText);
+        Debug.Log("deserialize: " + content);
 
-        strategy = PSRuntimeSerializerHelper.Deserialize<Strategy>(rawText, transform);
+        strategy = PSRuntimeSerializerHelper.Deserialize<Strategy>(content, transform);
         yield return MapManager.instance.LoadMap(strategy.map, false);
         yield return null;
 

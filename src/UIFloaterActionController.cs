@@ -56,34 +56,34 @@ public class UIFloaterActionController : FSMPage<KatanaBuilderFSM>
 			else
 			if(action is WaypointActions.ThrowGranade)
 			{
-				WaypointActions.ThrowGranade action_g = (WaypointActions.ThrowGranade)action;
+				WaypointActions.ThrowGranade grenadeAction = (WaypointActions.ThrowGranade)action;
 
-				if(action_g.grenadeId.Equals("High Explosive"))
+				if(grenadeAction.grenadeId.Equals("High Explosive"))
 				{
 					type = ActionEditType.GrenadeHE;
 				}
 				else
-				if(action_g.grenadeId.Equals("Smoke"))
+				if(grenadeAction.grenadeId.Equals("Smoke"))
 				{
 					type = ActionEditType.GrenadeSmoke;
 				}
 				else
-				if(action_g.grenadeId.Equals("Incendiary"))
+				if(grenadeAction.grenadeId.Equals("Incendiary"))
 				{
 					type = ActionEditType.GrenadeIncendiary;
 				}
 				else
-				if(action_g.grenadeId.Equals("Molotov"))
+				if(grenadeAction.grenadeId.Equals("Molotov"))
 				{
 					type = ActionEditType.GrenadeMolotov;
 				}
 				else
-				if(action_g.grenadeId.Equals("Decoy"))
+				if(grenadeAction.grenadeId.Equals("Decoy"))
 				{
 					type = ActionEditType.GrenadeDecoy;
 				}
 				else
-				if(action_g.grenadeId.Equals("Flashbang"))
+				if(grenadeAction.grenadeId.Equals("Flashbang"))
 				{
 					type = ActionEditType.GrenadeFlashbang;
 				}
@@ -112,9 +112,9 @@ public class UIFloaterActionController : FSMPage<KatanaBuilderFSM>
 			else
 			if(action is WaypointActions.PutDownBomb)
 			{
-				WaypointActions.PutDownBomb action_bomb = (WaypointActions.PutDownBomb)action;
+				WaypointActions.PutDownBomb bombAction = (WaypointActions.PutDownBomb)action;
 
-				if(action_bomb.setBomb)
+				if(bombAction.setBomb)
 				{
 					type = ActionEditType.BombPlant;
 				}
@@ -138,8 +138,6 @@ public class UIFloaterActionController : FSMPage<KatanaBuilderFSM>
 				Debug.Log("Error: invalid action");
 			}
 		}	
-
-	    Vector3 mousePos = Input.mousePosition;
 
 	    Vector2 localPos;
 

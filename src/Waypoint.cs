@@ -137,7 +137,7 @@ public class Waypoint : PSMonoBehaviour
 
     public IEnumerable<WaypointAction> AllActions() 
     {
-        return actions as IEnumerable<WaypointAction>;
+        return actions;
     }
 
     internal void OnRemoved() 
@@ -179,7 +179,7 @@ public class Waypoint : PSMonoBehaviour
         }
         actionBgIcons.Clear();
 
-        float del = 0;
+        float iconAngle = 0;
         for (int i = 0; i < actions.Count; i++)
         {
             WaypointAction action = actions[i];
@@ -187,7 +187,7 @@ public class Waypoint : PSMonoBehaviour
             SpriteRenderer item = WaypointManager.instance.CreateIcon(action, iconTemplate);
 
             item.transform.SetParent(transform, true);
-            item.transform.localPosition = Quaternion.Euler(0, 0, del) * Vector3.up * 0.6f;
+            item.transform.localPosition = Quaternion.Euler(0, 0, iconAngle) * Vector3.up * 0.6f;
             item.transform.localRotation = Quaternion.identity;
             item.transform.localScale = Vector3.one * 0.22f;
             actionIcons.Add(item);
@@ -195,12 +195,12 @@ public class Waypoint : PSMonoBehaviour
             SpriteRenderer itemBg = WaypointManager.instance.CreateBgIcon(action, iconBgTemplate);
 
             itemBg.transform.SetParent(transform, true);
-            itemBg.transform.localPosition = Quaternion.Euler(0, 0, del) * Vector3.up * 0.6f;
+            itemBg.transform.localPosition = Quaternion.Euler(0, 0, iconAngle) * Vector3.up * 0.6f;
             itemBg.transform.localRotation = Quaternion.identity;
             itemBg.transform.localScale = Vector3.one * 0.3f;
             actionBgIcons.Add(itemBg);
 
-            del -= 45;
+            iconAngle -= 45;
 
             action.OnIconGenerated(item.transform);
         }
@@ -232,10 +232,10 @@ public class Waypoint : PSMonoBehaviour
 
     void Start()
     {
-        leftPan.PanStarted += new System.EventHandler<System.EventArgs>(OnGesturePanStarted);
+        leftPan.PanStarted += OnGesturePanStarted;
 
-        leftPan.Panned += new System.EventHandler<System.EventArgs>(OnGesturePanned);
-        leftPan.PanCompleted += new System.EventHandler<System.EventArgs>(OnGesturePanEnded);
+        leftPan.Panned += OnGesturePanned;
+        leftPan.PanCompleted += OnGesturePanEnded;
 
         rightPan.PanStarted += RightPan_PanStarted;
         rightPan.Panned += RightPan_Panned;
@@ -246,9 +246,9 @@ public class Waypoint : PSMonoBehaviour
 
         doubleTap.Tapped += OnDoubleTap;
 
-		Color _color = infoText.color;
-		_color.a = 0.0f;
-		infoText.color = _color;
+		Color textColor = infoText.color;
+		textColor.a = 0.0f;
+		infoText.color = textColor;
     }
 
     #region Fields
@@ -460,7 +460,6 @@ public class Waypoint : PSMonoBehaviour
                 int levelId;
                 if (SnapPositionToNavMesh(hit.point, false, out snappedPosition, out levelId, StrategyManager.instance.waypointGap))
                 {
-                    Map currentMap = MapManager.instance.currentMap;
                     int idx = this.transform.GetSiblingIndex();
                     // we hit the map
                     if (levelId != MapManager.instance.currentMap.currentStorey && storeySwitchHover) {
@@ -479,7 +478,7 @@ public class Waypoint : PSMonoBehaviour
                             if (!allow) {
                                 Vector3 prevPos = prev.transform.position;
                                 NavMeshPath path = new NavMeshPath();
-                                if (NavMesh.CalculatePath(prevPos, snappedPosition, -1, path)) {
+                                if (NavMesh.CalculatePath(prevPos, snappedPosition, NavMesh.AllAreas, path)) {
                                     if (path.status == NavMeshPathStatus.PathComplete) {
                                         allow = true;
                                     }
@@ -495,7 +494,7 @@ public class Waypoint : PSMonoBehaviour
                             if (!allow) {
                                 Vector3 nextPos = next.transform.position;
                                 NavMeshPath path = new NavMeshPath();
-                                if (NavMesh.CalculatePath(snappedPosition, nextPos, -1, path)) {
+                                if (NavMesh.CalculatePath(snappedPosition, nextPos, NavMesh.AllAreas, path)) {
                                     if (path.status == NavMeshPathStatus.PathComplete) {
                                         allow = true;
                                     }

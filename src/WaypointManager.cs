@@ -54,7 +54,7 @@ public class WaypointManager : PSMonoBehaviour {
 
     public SpriteRenderer CreateBgIcon(WaypointAction action, SpriteRenderer prefab)
     {
-        SpriteRenderer icon = ((GameObject)UnityEngine.Object.Instantiate(prefab.gameObject)).GetComponent<SpriteRenderer>();
+        SpriteRenderer icon = UnityEngine.Object.Instantiate(prefab.gameObject).GetComponent<SpriteRenderer>();
         if (action.waypoint.side == PlayerSide.CounterTerrorist)
         {
             icon.sprite = actionBgCT;
@@ -71,7 +71,7 @@ public class WaypointManager : PSMonoBehaviour {
 
     public SpriteRenderer CreateIcon(WaypointAction action, SpriteRenderer prefab)
     {
-        SpriteRenderer icon = ((GameObject)UnityEngine.Object.Instantiate(prefab.gameObject)).GetComponent<SpriteRenderer>();
+        SpriteRenderer icon = UnityEngine.Object.Instantiate(prefab.gameObject).GetComponent<SpriteRenderer>();
         if (action is HoldPosition)
         {
             icon.sprite = waitIcon;

@@ -61,7 +61,7 @@ namespace WaypointActions
 		protected override float CalculateLength(TimeLine timeLine)
 		{
 			syncTime = base.CalculateLength(timeLine);
-			return syncTime + 0.5f;
+			return syncTime + BoostPlayer.boostSpeed;
 		}
 
 		public override void SetTime(float time)
@@ -595,11 +595,11 @@ namespace WaypointActions
 				{
 					if (player.player.layout.kit)
 					{
-						return 5f;
+						return PickUpBomb.defuseTimeWithKit;
 					}
 					else
 					{
-						return 10f;
+						return PickUpBomb.defuseTime;
 					}
 				}
 				else
@@ -934,7 +934,6 @@ namespace WaypointActions
 		
 		public override bool IsValidAtWaypoint(Waypoint waypoint, out string message)
 		{
-			Map map = MapManager.instance.currentMap;
 			if (waypoint.side == PlayerSide.Terrorist)
 			{
 				message = "It's a no-go for T team.";
@@ -1270,9 +1269,9 @@ namespace WaypointActions
 				speed = PreviewManager.instance.cautiousSpeed;
 			}
 
-			float length = distance / speed * 2f;
+			float moveLength = distance / speed * 2f;
 
-			moveCount = Mathf.Round(action.length / length);
+			moveCount = Mathf.Round(action.length / moveLength);
 			if (moveCount < 0.5f)
 			{
 				moveCount = 1f;

@@ -29,7 +29,7 @@ namespace WaypointActions
 
         protected override float CalculateLength(TimeLine timeLine)
         {
-            return 0.5f;
+            return TeleportPlayer.teleportSpeed;
         }
 
         protected override bool PostIterate(TimeLine timeLine, TimeLineIterationState state)

@@ -9,7 +9,7 @@ namespace WaypointActions
         private PlayerPreview player;
         private Waypoint waypoint;
 
-        private GameObject granade;
+        private GameObject grenade;
 
         private EventLong rotateInterval;
         private EventLong grenadeInterval;
@@ -22,7 +22,7 @@ namespace WaypointActions
 
         private ParticleSystem particlePrefab;
 
-        private bool thereIsGreandeToThrow;
+        private bool hasGrenadeToThrow;
 
         public ThrowGranadeEvent(ThrowGranade action, PlayerPreview player, Waypoint waypoint)
         {
@@ -86,7 +86,7 @@ namespace WaypointActions
             Vector3 start = waypoint.transform.position;
             Vector3 end = action.target;
             Vector3 delta = end - start;
-            float timeFlight = delta.magnitude;
+            float flightDistance = delta.magnitude;
 
             // calculate angle
             angle = Quaternion.LookRotation(delta, Vector3.up).eulerAngles.y;
@@ -96,15 +96,14 @@ namespace WaypointActions
             rotateInterval.length = ThrowGranade.throwDelay;
 
             grenadeInterval.begin = rotateInterval.end;
-            grenadeInterval.length = timeFlight / ThrowGranade.throwVelocity;
+            grenadeInterval.length = flightDistance / ThrowGranade.throwVelocity;
 
             particleInterval.begin = grenadeInterval.end;
             currentParticleDuration = particlePrefab.duration + particlePrefab.startLifetime;
             particleInterval.length = currentParticleDuration;
 
             // remove one grenade of the player
-            Player p = sequence.GetData<Player>();
-            thereIsGreandeToThrow = p.layout.RemoveGrenade(action.grenadeId);
+            hasGrenadeToThrow = sequence.GetData<Player>().layout.RemoveGrenade(action.grenadeId);
 
             events.Clear();
             if (wasValidAtLastIteration)
@@ -140,7 +139,7 @@ namespace WaypointActions
 
         protected override bool PostIterate(TimeLine timeLine, TimeLineIterationState state)
         {
-            if (!thereIsGreandeToThrow)
+            if (!hasGrenadeToThrow)
             {
                 state.failedEvents.Add(new Tuple<string, object>("You don't have this grenade.", waypoint));
                 return false;
@@ -150,21 +149,21 @@ namespace WaypointActions
 
         private void GrenadeEnter()
         {
-            granade = UnityEngine.Object.Instantiate(PreviewManager.instance.granadePrefab);
+            grenade = UnityEngine.Object.Instantiate(PreviewManager.instance.granadePrefab);
             if (player.player.side == PlayerSide.Terrorist)
             {
-                granade.transform.SetParent(PreviewManager.instance.tContainer);
+                grenade.transform.SetParent(PreviewManager.instance.tContainer);
             }
             else
             {
-                granade.transform.SetParent(PreviewManager.instance.ctContainer);
+                grenade.transform.SetParent(PreviewManager.instance.ctContainer);
             }
         }
 
         private void GrenadeExit()
         {
-            UnityEngine.Object.Destroy(granade);
-            granade = null;
+            UnityEngine.Object.Destroy(grenade);
+            grenade = null;
         }
 
         private void GrenadeInterpolate(float factor)
@@ -172,7 +171,7 @@ namespace WaypointActions
             Vector3 start = waypoint.transform.position;
             Vector3 end = action.target;
 
-            granade.transform.position = Vector3.Lerp(start, end, factor);
+            grenade.transform.position = Vector3.Lerp(start, end, factor);
         }
 
         private void RotateInterpolate(float factor)
